@@ -541,8 +541,8 @@ public class EnemyWasp : MonoBehaviour, IEnemy
 					}
 				}
 				
-				PoolManager.Instance.InstantiateObject(Resources.Load("SeedImpactParticles"), transform.position, Quaternion.identity);
-				PoolManager.Instance.InstantiateObject(Resources.Load("StuntEffectParticles"), transform.position + (new Vector3(0, 0, 5.0f)), Quaternion.identity);
+				PoolManager.Instance.InstantiateObject(Resources.Load("SeedImpactParticles"), transform.position, Quaternion.identity, true);
+				PoolManager.Instance.InstantiateObject(Resources.Load("StuntEffectParticles"), transform.position + (new Vector3(0, 0, 5.0f)), Quaternion.identity, true);
 				
 				// Both search values are reset here. If the state is set to STUNNED again, the
 				// four-second search starts over.
@@ -577,7 +577,7 @@ public class EnemyWasp : MonoBehaviour, IEnemy
 				Vector3 exclamationPos = m_NeckBoneTransform.position + new Vector3(0, 0, 4.5f);
 				exclamationPos.y = transform.position.y;
 				
-				PoolableParticle particle = (PoolableParticle)PoolManager.Instance.InstantiateObject(Resources.Load("ExclamationParticle"), exclamationPos, Quaternion.identity);
+				PoolableParticle particle = (PoolableParticle)PoolManager.Instance.InstantiateObject(Resources.Load("ExclamationParticle"), exclamationPos, Quaternion.identity, true);
 				if(particle != null)
 				{
 					particle.transform.parent = m_NeckBoneTransform;
@@ -645,7 +645,7 @@ public class EnemyWasp : MonoBehaviour, IEnemy
 			break;
 			case EEnemyWaspState.ANGRY:
 			{
-				PoolManager.Instance.InstantiateObject(Resources.Load("AngryParticle"), transform.position + (new Vector3(0.0f, 15.0f, 6.0f)), Quaternion.identity);
+				PoolManager.Instance.InstantiateObject(Resources.Load("AngryParticle"), transform.position + (new Vector3(0.0f, 15.0f, 6.0f)), Quaternion.identity, true);
 				if(m_MovementHelper.IsPlayingAnimationFromMovingState(EMovingState.MOVING_LEFT))
 				{
 					m_Animation.CrossFade("aftershoot_left");

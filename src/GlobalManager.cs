@@ -195,7 +195,6 @@ public class GlobalManager : MonoBehaviour
 						switch (systemIOSLanguage)
 						{
 							case SystemLanguage.Spanish:
-							case SystemLanguage.SpanishSouthAmerican:
 							case SystemLanguage.Catalan:
 							{
 								SetLanguageID(1);

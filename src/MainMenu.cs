@@ -705,7 +705,7 @@ public class MainMenu : MonoBehaviour , IInputEventListener
    public bool OnInputEvent(CGamePadButton _button)
    {
       #region BUTTON_EVENT
-      if (_button.ButtonPhase == CGamePadButton.EPhase.PHASE_PRESS_DOWN)
+      if (_button.ButtonPhase == CGamePadButton.EButtonPhase.DOWN)
       {
          if (_button.NameButtonPressed.CompareTo("Button0") == 0)
          {

@@ -438,7 +438,7 @@ public class PlayerControl : MonoBehaviour, IInputEventListener
 		m_SoundSource = gameObject.AddComponent<SoundSource>();
 		m_SoundSource.Channels = 4;
 		
-		m_vInventoryItemsCount = new int[ (int)EItemType.IT_NUM_ITEM_TYPES ];
+		m_vInventoryItemsCount = new int[ (int)EItemType.NUM_ITEMS ];
 		
 		PrepareFacial();
 		
@@ -2665,8 +2665,8 @@ public class PlayerControl : MonoBehaviour, IInputEventListener
 	
 	public int Coins
 	{
-		get{ return m_vInventoryItemsCount[ (int)EItemType.IT_COIN ];}
-		set{ m_vInventoryItemsCount[ (int)EItemType.IT_COIN ] = value; }
+		get{ return m_vInventoryItemsCount[ (int)EItemType.LIGHT_BALL ];}
+		set{ m_vInventoryItemsCount[ (int)EItemType.LIGHT_BALL ] = value; }
 	}
 	
 	public void ShowThought()
@@ -3619,7 +3619,7 @@ public class PlayerControl : MonoBehaviour, IInputEventListener
 	
 	public bool OnInputEvent ( CGamePadButton _button )
 	{
-		if(_button.ButtonPhase == EInputPhase.IP_PRESSED)
+		if(_button.ButtonPhase == CGamePadButton.EButtonPhase.DOWN)
 		{
 			if(!World.Instance.IsPaused() && !World.Instance.IsLevelComplete())
 			{

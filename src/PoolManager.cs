@@ -81,7 +81,7 @@ public class PoolManager : MonoBehaviour
 		DebugTools.Assert( mPoolable != null, "PoolManager ERROR: Someone is trying to instantiate a non poolable object! "+(_obj as GameObject).name );
 		if( mPoolable != null )
 		{
-			Grow( mPoolable );
+			Grow( (IPoolable)mPoolable );
 		}
 	}
 
@@ -175,7 +175,7 @@ public class PoolManager : MonoBehaviour
 			DebugTools.Assert( mPoolable != null, "PoolManager ERROR: Someone is trying to instantiate a non poolable object! "+(_obj as GameObject).name );
 			if( mPoolable != null )
 			{
-				return InstantiateObject(mPoolable, _vPosition, _qRotation, _bActivate, dontDestroyOnLoad );
+				return InstantiateObject((IPoolable)mPoolable, _vPosition, _qRotation, _bActivate, dontDestroyOnLoad );
 			}
 		}
 		

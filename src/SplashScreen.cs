@@ -444,7 +444,7 @@ public class SplashScreen : MonoBehaviour, IInputEventListener
     //! Input buttons gamepads event.
     public bool OnInputEvent(CGamePadButton _button)
     {
-        if(_button.ButtonPhase == UnityEngine.TouchPhase.Began)
+        if(_button.ButtonPhase == CGamePadButton.EButtonPhase.DOWN)
         {
             // Play and options buttons work only with the settings window closed; the confirm
             // button acts on the highlighted option only with it open.

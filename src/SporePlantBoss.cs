@@ -346,7 +346,7 @@ public class SporePlantBoss : MonoBehaviour
 					
 					if(m_SoundSource != null)
 						m_SoundSource.PlaySoundFromList("Shoot");
-					PoolableObject PO = PoolManager.Instance.InstantiateObject(m_ObjectToLaunch, m_LaunchPosition.transform.position, Quaternion.identity, true ); // Instantiate the object
+					PoolableObject PO = PoolManager.Instance.InstantiateObject(m_ObjectToLaunch, m_LaunchPosition.transform.position, Quaternion.identity, true ) as PoolableObject; // Instantiate the object
 					if(PO!=null)
 					{
 						// The pool hands back the same GameObjects, so Contains keeps each one

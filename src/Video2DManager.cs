@@ -261,7 +261,7 @@ public class Video2DManager : MonoBehaviour, IInputEventListener {
 	public bool OnInputEvent(CGamePadButton _button)
 	{
 		// button down event
-		if(_button.ButtonPhase == EGamePadButtonPhaseTypes.GPBPT_PRESSED)
+		if(_button.ButtonPhase == CGamePadButton.EButtonPhase.DOWN)
 		{
 			// Button7 skips to the end and Button0 advances one scene; returning true marks the
 			// press as handled.

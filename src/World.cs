@@ -1188,7 +1188,7 @@ public class World : MonoBehaviour, IInputEventListener {
     public bool OnInputEvent(CGamePadButton _button)
     {
         // Button0 completes the current tutorial only when that tutorial lets its button be used.
-        if (_button.ButtonPhase == CGamePadButton.EButtonPhase.EBP_PRESSED
+        if (_button.ButtonPhase == CGamePadButton.EButtonPhase.DOWN
             && _button.NameButtonPressed.CompareTo("Button0") == 0
             && GetTutorialManager() != null
             && GetTutorialManager().GetTutorialType() != ETutorialType.UNKNOWN

@@ -1,0 +1,172 @@
+// The start: plays the host's part that Unity's player has. It points persistentDataPath at the data folder,
+// registers the scene loader, loads the boot scene and runs frames of 1/30 s while it reads commands.
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+
+public class Player
+{
+	public const string BOOT_SCENE = "Boot";
+
+	/// <summary>Where the scene files are: player/Scenes, copied beside the program.</summary>
+	public static string ScenesPath = Path.Combine(AppContext.BaseDirectory, "Scenes");
+
+	public bool Quit { get { return m_bQuit || Host.QuitRequested; } }
+	bool m_bQuit;
+
+	public Player(string _dataPath, bool _development)
+	{
+		Directory.CreateDirectory(_dataPath);
+		Host.Reset(Path.GetFullPath(_dataPath), _development);
+		Host.SceneLoader = LoadScene;
+	}
+
+	/// <summary>Builds a scene from its file; a level of GlobalManager's list without a file of its own is the stand-in level.</summary>
+	static bool LoadScene(string _name)
+	{
+		string file = Path.Combine(ScenesPath, _name + ".scene");
+		if (!File.Exists(file) && GlobalManager.isLoaded && GlobalManager.Instance.GetLevels().Contains(_name))
+			file = Path.Combine(ScenesPath, "Level.scene");
+		if (!File.Exists(file)) return false;
+		SceneFile.LoadScene(file);
+		return true;
+	}
+
+	/// <summary>Loads the boot scene, as Unity loads the first scene of the build.</summary>
+	public void Boot()
+	{
+		Host.LoadSceneNow(BOOT_SCENE);
+		Frames(1);
+	}
+
+	public void Frames(int _count)
+	{
+		for (int i = 0; i < _count && !Quit; i++) Host.RunFrame();
+	}
+
+	public void Wait(float _seconds) { Frames(Mathf.Max(1, Mathf.RoundToInt(_seconds / Host.FRAME_TIME))); }
+
+	static Touch MakeTouch(float _x, float _y, TouchPhase _phase)
+	{
+		return new Touch { fingerId = 0, position = new Vector2(_x, _y), phase = _phase, tapCount = 1 };
+	}
+
+	public void Tap(float _x, float _y)
+	{
+		Input.SetTouches(MakeTouch(_x, _y, TouchPhase.Began));
+		Frames(1);
+		Input.SetTouches(MakeTouch(_x, _y, TouchPhase.Ended));
+		Frames(1);
+		Input.SetTouches();
+	}
+
+	public void Drag(float _x1, float _y1, float _x2, float _y2)
+	{
+		const int STEPS = 6;
+		Input.SetTouches(MakeTouch(_x1, _y1, TouchPhase.Began));
+		Frames(1);
+		for (int i = 1; i <= STEPS; i++)
+		{
+			float t = i / (float)STEPS;
+			Input.SetTouches(MakeTouch(Mathf.Lerp(_x1, _x2, t), Mathf.Lerp(_y1, _y2, t), TouchPhase.Moved));
+			Frames(1);
+		}
+		Input.SetTouches(MakeTouch(_x2, _y2, TouchPhase.Ended));
+		Frames(1);
+		Input.SetTouches();
+	}
+
+	/// <summary>Runs one command of the input script; returns what `show` prints, else null.</summary>
+	public string Execute(string _line)
+	{
+		string[] a = _line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+		if (a.Length == 0 || a[0].StartsWith("#")) return null;
+		string rest = _line.Trim().Substring(a[0].Length).Trim();
+		switch (a[0])
+		{
+			case "wait": Wait(F(a[1])); break;
+			case "tap": Tap(F(a[1]), F(a[2])); break;
+			case "drag": Drag(F(a[1]), F(a[2]), F(a[3]), F(a[4])); break;
+			case "key":
+				KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), a[1], true);
+				Input.SetKey(key, true);
+				Frames(1);
+				Input.SetKey(key, false);
+				Frames(1);
+				break;
+			case "gamepad":
+				if (a[1] == "pocket") Input.SetJoystickNames("MOGA Pocket");
+				else if (a[1] == "pro") Input.SetJoystickNames("MOGA Pro");
+				else Input.SetJoystickNames();
+				Frames(1);
+				break;
+			case "button":
+				Input.SetButton(a[1], true);
+				Frames(1);
+				Input.SetButton(a[1], false);
+				Frames(1);
+				break;
+			case "axis": Input.SetAxis(a[1], F(a[2])); break;
+			case "send":
+				GameObject target = GameObject.Find(a[1]);
+				if (target == null) Debug.LogError("send: no object '" + a[1] + "'");
+				else target.SendMessage(a[2], a.Length > 3 ? string.Join(" ", a.Skip(3)) : null, SendMessageOptions.RequireReceiver);
+				Frames(1);
+				break;
+			case "gui":
+				GUI.Click(rest);
+				Frames(1);
+				break;
+			case "load":
+				Application.LoadLevel(rest);
+				Frames(1);
+				break;
+			case "show": return Show(a.Length > 1 ? rest : null);
+			case "quit": m_bQuit = true; break;
+			default: Debug.LogError("unknown command: " + _line); break;
+		}
+		return null;
+	}
+
+	static float F(string _s) { return float.Parse(_s, CultureInfo.InvariantCulture); }
+
+	static string Show(string _object)
+	{
+		if (_object == null)
+		{
+			string roots = string.Join(", ", UnityEngine.Object.FindObjectsOfType(typeof(Transform)).Cast<Transform>()
+				.Where(t => t.parent == null).Select(t => t.name));
+			return "scene " + Application.loadedLevelName + ": " + roots + "\ngui: " + string.Join(" ", GUI.Drawn);
+		}
+		GameObject go = GameObject.Find(_object);
+		if (go == null) return _object + ": not found (or inactive)";
+		Vector3 p = go.transform.position;
+		string screen = Camera.main != null ? " screen " + Camera.main.WorldToScreenPoint(p) : "";
+		string comps = string.Join(", ", go.GetComponents<Component>().Select(c => c.GetType().Name));
+		return _object + ": active " + go.activeInHierarchy + " position " + p + screen + " components " + comps;
+	}
+
+	public static int Main(string[] _args)
+	{
+		string data = "player-data", script = null;
+		bool development = false;
+		for (int i = 0; i < _args.Length; i++)
+		{
+			if (_args[i] == "--data") data = _args[++i];
+			else if (_args[i] == "--development") development = true;
+			else script = _args[i];
+		}
+		Player player = new Player(data, development);
+		player.Boot();
+		TextReader input = script != null ? new StreamReader(script) : Console.In;
+		string line;
+		while (!player.Quit && (line = input.ReadLine()) != null)
+		{
+			string shown = player.Execute(line);
+			if (shown != null) Console.WriteLine(shown);
+		}
+		return 0;
+	}
+}

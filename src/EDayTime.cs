@@ -1,0 +1,5 @@
+public enum EDayTime
+{
+	DAY,
+	NIGHT
+}

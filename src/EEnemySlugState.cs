@@ -1,0 +1,10 @@
+public enum EEnemySlugState
+{
+	NORMAL,
+	ANGRY,
+	ANGRY_DOWN,
+	UP,
+	UP_TO_ATTACK,
+	STUNNED,
+	STUNNED_DOWN
+}

@@ -1,0 +1,6 @@
+public enum EEnemyType
+{
+	SLUG,
+	WASP,
+	PARTICLE
+}

@@ -1,0 +1,10 @@
+public enum EEnemyWaspState
+{
+	NORMAL,
+	ANGRY,
+	ATTACKING,
+	SHOOTING,
+	SHOOTING_PUP,
+	STUNNED,
+	DEAD
+}

@@ -1,0 +1,6 @@
+public enum EFacialGroup
+{
+	NORMAL,
+	TIRED,
+	ANGRY
+}

@@ -1,0 +1,12 @@
+public enum ESporePlantBossState
+{
+	INITIALIZE_ATTACK,
+	LOOP_ATTACK,
+	END_ATTACK,
+	BITE,
+	WAITING,
+	IDLE,
+	HIT,
+	DAMAGE,
+	DEAD
+}

@@ -1,0 +1,5 @@
+public enum ETutorialState
+{
+	WAITING_TO_BE_ENABLED,
+	COMPLETED
+}

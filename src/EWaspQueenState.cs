@@ -1,0 +1,12 @@
+public enum EWaspQueenState
+{
+	START,
+	IDLE,
+	ATTACKING,
+	ATTACKING_CLOSE,
+	ANGRY,
+	HIT,
+	HIT_BLOCK,
+	LAUGHING,
+	DEAD
+}

@@ -1,0 +1,81 @@
+// Stand-in for the Google in-app billing plug-in: a store where nothing is bought.
+using System;
+using System.Collections.Generic;
+
+public static class GoogleIAB
+{
+	private static List<GooglePurchase> mPurchases = new List<GooglePurchase>();
+
+	public static void init(string publicKey)
+	{
+		GoogleIABManager.RaiseBillingSupported();
+	}
+
+	public static void queryInventory(string[] skus)
+	{
+		GoogleIABManager.RaiseQueryInventorySucceeded(new List<GooglePurchase>(mPurchases), new List<GoogleSkuInfo>());
+	}
+
+	public static void purchaseProduct(string sku)
+	{
+		GoogleIABManager.RaisePurchaseFailed("Purchase of " + sku + " failed: this store sells nothing");
+	}
+
+	// Only tests call this: the purchase is reported by the following inventory queries.
+	public static void addPurchaseForTest(GooglePurchase purchase)
+	{
+		mPurchases.Add(purchase);
+	}
+}
+
+public static class GoogleIABManager
+{
+#pragma warning disable 0067 // never raised: nothing is bought and billing is always supported
+	public static event Action<GooglePurchase> purchaseSucceededEvent;
+	public static event Action<string> billingNotSupportedEvent;
+#pragma warning restore 0067
+	public static event Action<string> purchaseFailedEvent;
+	public static event Action<List<GooglePurchase>, List<GoogleSkuInfo>> queryInventorySucceededEvent;
+	public static event Action billingSupportedEvent;
+
+	internal static void RaiseBillingSupported()
+	{
+		if (billingSupportedEvent != null)
+		{
+			billingSupportedEvent();
+		}
+	}
+
+	internal static void RaiseQueryInventorySucceeded(List<GooglePurchase> purchases, List<GoogleSkuInfo> skus)
+	{
+		if (queryInventorySucceededEvent != null)
+		{
+			queryInventorySucceededEvent(purchases, skus);
+		}
+	}
+
+	internal static void RaisePurchaseFailed(string error)
+	{
+		if (purchaseFailedEvent != null)
+		{
+			purchaseFailedEvent(error);
+		}
+	}
+}
+
+public class GooglePurchase
+{
+	public enum GooglePurchaseState
+	{
+		Purchased,
+		Canceled,
+		Refunded
+	}
+
+	public string productId;
+	public GooglePurchaseState purchaseState;
+}
+
+public class GoogleSkuInfo
+{
+}
