@@ -8,16 +8,19 @@ public static class GoogleIAB
 
 	public static void init(string publicKey)
 	{
+		UnityEngine.Debug.Log("GoogleIAB: init");
 		GoogleIABManager.RaiseBillingSupported();
 	}
 
 	public static void queryInventory(string[] skus)
 	{
+		UnityEngine.Debug.Log("GoogleIAB: queryInventory of " + string.Join(", ", skus) + ": " + mPurchases.Count + " purchases");
 		GoogleIABManager.RaiseQueryInventorySucceeded(new List<GooglePurchase>(mPurchases), new List<GoogleSkuInfo>());
 	}
 
 	public static void purchaseProduct(string sku)
 	{
+		UnityEngine.Debug.Log("GoogleIAB: purchaseProduct " + sku + ": not bought");
 		GoogleIABManager.RaisePurchaseFailed("Purchase of " + sku + " failed: this store sells nothing");
 	}
 

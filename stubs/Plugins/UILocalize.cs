@@ -27,6 +27,11 @@ public class UILocalize : MonoBehaviour
 		Localize();
 	}
 
+	void OnLocalize(Localization _loc)
+	{
+		Localize();
+	}
+
 	private void Localize()
 	{
 		Localization loc = Localization.instance;

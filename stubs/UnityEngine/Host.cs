@@ -54,10 +54,11 @@ namespace UnityEngine
 			if (s_Types == null)
 			{
 				s_Types = new Dictionary<string, Type>();
-				foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
+				foreach (string n in new[] { "UnityEngine", "Plugins", "Assembly-CSharp" })
 				{
-					string n = a.GetName().Name;
-					if (n != "UnityEngine" && n != "Plugins" && n != "Assembly-CSharp") continue;
+					Assembly a;
+					try { a = Assembly.Load(n); }
+					catch (System.IO.IOException) { continue; }
 					foreach (Type t in a.GetTypes())
 						if (!t.IsNested && (t.Namespace == null || t.Namespace == "UnityEngine")) s_Types[t.Name] = t;
 				}

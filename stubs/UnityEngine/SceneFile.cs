@@ -262,8 +262,10 @@ namespace UnityEngine
 					if (_value.StartsWith("res:"))
 					{
 						Object asset = Resources.Load(_value.Substring(4), _type == typeof(Object) || typeof(Component).IsAssignableFrom(_type) ? typeof(GameObject) : _type);
-						if (typeof(Component).IsAssignableFrom(_type)) return ((GameObject)asset).GetComponent(_type);
-						return asset;
+						if (!typeof(Component).IsAssignableFrom(_type)) return asset;
+						GameObject go = (GameObject)asset;
+						// A missing prefab is a blank placeholder: it gets the component asked for.
+						return go.GetComponent(_type) ?? (go.m_Components.Count == 1 ? go.AddComponentInternal(_type) : null);
 					}
 					if (_type == typeof(AnimationClip)) return AnimationClip.Parse(_value);
 					if (!typeof(Component).IsAssignableFrom(_type) && _type != typeof(GameObject)) return Resources.Placeholder(_type, _value);

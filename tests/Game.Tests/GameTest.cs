@@ -1,5 +1,7 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Reflection;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -15,6 +17,7 @@ public abstract class GameTest : IDisposable
 
 	protected GameTest()
 	{
+		ResetPlugins();
 		Debug.LogHandler = m_Log.Add;
 		m_Player = new Player(m_DataPath, false);
 	}
@@ -23,6 +26,27 @@ public abstract class GameTest : IDisposable
 	{
 		Debug.LogHandler = Console.WriteLine;
 		try { Directory.Delete(m_DataPath, true); } catch (IOException) { }
+	}
+
+	/// <summary>The plug-ins keep static state, as on a device; each test starts them anew.</summary>
+	static void ResetPlugins()
+	{
+		const BindingFlags STATIC = BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
+		foreach (FieldInfo f in typeof(GoogleIABManager).GetFields(STATIC))
+			if (typeof(Delegate).IsAssignableFrom(f.FieldType)) f.SetValue(null, null);
+		((IList)typeof(GoogleIAB).GetField("mPurchases", STATIC).GetValue(null)).Clear();
+		typeof(PlayGameServices).GetField("mSignedIn", STATIC).SetValue(null, false);
+		((IList)typeof(PlayGameServices).GetField("mUnlocked", STATIC).GetValue(null)).Clear();
+	}
+
+	/// <summary>Boots as the start does and runs until the title screen is up (the expansion file placed first).</summary>
+	protected void BootToTitle()
+	{
+		Directory.CreateDirectory(Path.Combine(m_DataPath, "obb"));
+		File.WriteAllText(Path.Combine(m_DataPath, "obb", "main.1.com.game.android.obb"), "obb");
+		m_Player.Boot();
+		Run("wait 1");
+		Assert.Equal("SplashScreen", Application.loadedLevelName);
 	}
 
 	protected void Run(params string[] _commands)
