@@ -116,7 +116,7 @@ namespace UnityEngine
 				if (o != s && (_mode == PlayMode.StopAll || o.layer == s.layer)) { o.m_Enabled = false; o.time = 0.0f; }
 			if (!s.m_Enabled) s.time = 0.0f;
 			s.m_Enabled = true;
-			m_Queue.Clear();
+			m_Queue.RemoveAll(q => _mode == PlayMode.StopAll || this[q].layer == s.layer);
 			return true;
 		}
 
@@ -131,13 +131,15 @@ namespace UnityEngine
 		{
 			AnimationState s = this[_name];
 			if (s == null) return null;
-			if (_queue == QueueMode.PlayNow || !isPlaying) Play(_name);
+			if (_queue == QueueMode.PlayNow || !LayerPlaying(s.layer)) Play(_name);
 			else m_Queue.Add(_name);
 			return s;
 		}
 		public AnimationState CrossFadeQueued(string _name) { return PlayQueued(_name); }
 		public AnimationState CrossFadeQueued(string _name, float _fadeLength) { return PlayQueued(_name); }
 		public AnimationState CrossFadeQueued(string _name, float _fadeLength, QueueMode _queue) { return PlayQueued(_name, _queue); }
+
+		bool LayerPlaying(int _layer) { return States.Values.Any(o => o.m_Enabled && o.layer == _layer); }
 
 		public void Stop() { foreach (AnimationState s in States.Values) { s.m_Enabled = false; s.time = 0.0f; } m_Queue.Clear(); }
 		public void Stop(string _name) { AnimationState s = this[_name]; if (s != null) { s.m_Enabled = false; s.time = 0.0f; } }
@@ -152,7 +154,7 @@ namespace UnityEngine
 
 		internal override void EngineUpdate()
 		{
-			bool ended = false;
+			HashSet<int> ended = new HashSet<int>();
 			foreach (AnimationState s in States.Values.ToArray())
 			{
 				if (!s.m_Enabled) continue;
@@ -171,19 +173,21 @@ namespace UnityEngine
 					FireEvents(s, from, len + 1e-4f);
 					s.m_Enabled = false;
 					s.time = 0.0f;
-					ended = true;
+					ended.Add(s.layer);
 					continue;
 				}
 				if (s.time > len) s.time = len;
 				FireEvents(s, from, s.time);
 				if (m_Destroyed || !gameObject.activeInHierarchy) return;
 			}
-			if (ended && !isPlaying && m_Queue.Count > 0)
+			foreach (int layer in ended)
 			{
-				string next = m_Queue[0];
-				m_Queue.RemoveAt(0);
+				string next = m_Queue.FirstOrDefault(q => this[q].layer == layer);
+				if (next == null || LayerPlaying(layer)) continue;
+				m_Queue.Remove(next);
 				List<string> rest = new List<string>(m_Queue);
 				Play(next);
+				m_Queue.Clear();
 				m_Queue.AddRange(rest);
 			}
 		}

@@ -64,6 +64,7 @@ namespace UnityEngine
 					Type type = Host.FindType(typeName);
 					if (type == null || !typeof(Component).IsAssignableFrom(type)) { Debug.LogError(where + ": unknown component type '" + typeName + "'"); continue; }
 					Component c = type == typeof(Transform) ? owner.transform : owner.AddComponentInternal(type);
+					FillDefaults(c);
 					foreach (string token in tokens.Skip(1)) Assign(c, token, where, refs);
 					continue;
 				}
@@ -79,6 +80,27 @@ namespace UnityEngine
 			}
 			foreach (Pending p in refs) Resolve(p, roots, file);
 			return created;
+		}
+
+		/// <summary>As Unity's serializer does, a script's serializable class fields and lists are never null.</summary>
+		static void FillDefaults(Component _c)
+		{
+			if (Cloner.IsEngineType(_c.GetType())) return;
+			for (Type t = _c.GetType(); t != typeof(MonoBehaviour) && t != null; t = t.BaseType)
+				foreach (FieldInfo f in t.GetFields(FLAGS | BindingFlags.DeclaredOnly))
+				{
+					if (!f.IsPublic || f.GetValue(_c) != null) continue;
+					Type ft = f.FieldType;
+					if (ft.IsArray) f.SetValue(_c, Array.CreateInstance(ft.GetElementType(), 0));
+					else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(_c, Activator.CreateInstance(ft));
+					else if (ft.IsClass && ft != typeof(string) && !typeof(Object).IsAssignableFrom(ft) && ft.IsDefined(typeof(SerializableAttribute), false)) f.SetValue(_c, NewInstance(ft));
+				}
+		}
+
+		static object NewInstance(Type _type)
+		{
+			if (_type.IsValueType || _type.GetConstructor(FLAGS, null, Type.EmptyTypes, null) != null) return Activator.CreateInstance(_type, true);
+			return System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(_type);
 		}
 
 		static List<string> Tokenize(string _line)
@@ -149,7 +171,7 @@ namespace UnityEngine
 					SetValue(member, target, list);
 					if (last) { SetItem(list, index, element, value, _where, _refs); return; }
 					object item = ((IList)list)[index];
-					if (item == null) { item = Activator.CreateInstance(element, true); ((IList)list)[index] = item; }
+					if (item == null) { item = NewInstance(element); ((IList)list)[index] = item; }
 					target = item;
 					continue;
 				}
@@ -164,7 +186,7 @@ namespace UnityEngine
 					return;
 				}
 				object inner = GetValue(member, target);
-				if (inner == null) { inner = Activator.CreateInstance(type, true); SetValue(member, target, inner); }
+				if (inner == null) { inner = NewInstance(type); SetValue(member, target, inner); }
 				target = inner;
 			}
 		}

@@ -49,6 +49,13 @@ public abstract class GameTest : IDisposable
 		Assert.Equal("SplashScreen", Application.loadedLevelName);
 	}
 
+	/// <summary>Taps the screen where the main camera shows the world point.</summary>
+	protected void TapWorld(Vector3 _position)
+	{
+		Vector3 screen = Camera.main.WorldToScreenPoint(_position);
+		m_Player.Tap(screen.x, screen.y);
+	}
+
 	protected void Run(params string[] _commands)
 	{
 		foreach (string c in _commands) m_Player.Execute(c);
