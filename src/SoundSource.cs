@@ -80,7 +80,7 @@ public class SoundSource : MonoBehaviour
                 newChannel.maxDistance = m_MaxDistance;
 
                 // New channels start muted when the global manager reports sound disabled;
-                // existing sources are left as they are.
+                // SetSoundInChannel mutes every channel again on each play.
                 if (GlobalManager.isLoaded && !GlobalManager.Instance.IsSoundEnabled())
                 {
                     newChannel.volume = 0.0f;
@@ -136,7 +136,7 @@ public class SoundSource : MonoBehaviour
             {                
                 m_vAudioSource[i].clip = _audioClip;
                 m_vAudioSource[i].pitch = _fPitch;
-                m_vAudioSource[i].volume = _fVolume;
+                m_vAudioSource[i].volume = (GlobalManager.isLoaded && !GlobalManager.Instance.IsSoundEnabled()) ? 0.0f : _fVolume;
 
                 if ((m_vAudioSource[i].loop && loop == false) || (m_vAudioSource[i].loop == false && loop))
                 {

@@ -109,7 +109,7 @@ public class Video2DManager : MonoBehaviour, IInputEventListener {
 
 	void OnSkip()
 	{
-		OnNextScene();
+		GoToVideoEnd();
 	}
 	
 	void OnNextScene()
