@@ -27,6 +27,12 @@ public class UILocalize : MonoBehaviour
 		Localize();
 	}
 
+	// As NGUI does, a label shown again takes the current language's text.
+	void OnEnable()
+	{
+		Localize();
+	}
+
 	void OnLocalize(Localization _loc)
 	{
 		Localize();
