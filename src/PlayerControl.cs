@@ -3729,7 +3729,7 @@ public class PlayerControl : MonoBehaviour, IInputEventListener
 						Vector3 playerDir1 = new Vector3( InputManager.Instance.GetLSHorizontalAxis() , 0f, InputManager.Instance.GetLSVerticalAxis() );
 						
 						if(Physics.Raycast(transform.position - playerDir1*2f, 
-						                   playerDir1, out playerRayHit1, 10f, LayerMask.NameToLayer("LevelCollision") ))
+						                   playerDir1, out playerRayHit1, 10f, 1 << LayerMask.NameToLayer("LevelCollisions") ))
 						{
 							GameObject landingObject = playerRayHit1.collider.gameObject;
 							
@@ -3743,7 +3743,7 @@ public class PlayerControl : MonoBehaviour, IInputEventListener
 							}
 						}
 						else if(Physics.Raycast(transform.position, Vector3.forward, 
-						   out playerRayHit2, 10f, LayerMask.NameToLayer("LevelCollision") ))
+						   out playerRayHit2, 10f, 1 << LayerMask.NameToLayer("LevelCollisions") ))
 						{
 							GameObject landingObject = playerRayHit2.collider.gameObject;
 
@@ -3755,7 +3755,7 @@ public class PlayerControl : MonoBehaviour, IInputEventListener
 								Land( transform.position, landingRay, true );
 							}
 						}
-						else if(Physics.Raycast(transform.position, -Vector3.forward, out playerRayHit3, 10f, LayerMask.NameToLayer("LevelCollision") ))
+						else if(Physics.Raycast(transform.position, -Vector3.forward, out playerRayHit3, 10f, 1 << LayerMask.NameToLayer("LevelCollisions") ))
 						{
 							GameObject landingObject = playerRayHit3.collider.gameObject;
 							
@@ -3767,7 +3767,7 @@ public class PlayerControl : MonoBehaviour, IInputEventListener
 								Land( transform.position, landingRay, true );
 							}
 						}
-						else if(Physics.Raycast(transform.position, Vector3.left, out playerRayHit4, 10f, LayerMask.NameToLayer("LevelCollision") ))
+						else if(Physics.Raycast(transform.position, Vector3.left, out playerRayHit4, 10f, 1 << LayerMask.NameToLayer("LevelCollisions") ))
 						{
 							GameObject landingObject = playerRayHit4.collider.gameObject;
 							
@@ -3779,7 +3779,7 @@ public class PlayerControl : MonoBehaviour, IInputEventListener
 								Land( transform.position, landingRay, true );
 							}
 						}
-						else if(Physics.Raycast(transform.position, Vector3.right, out playerRayHit5, 10f, LayerMask.NameToLayer("LevelCollision") ))
+						else if(Physics.Raycast(transform.position, Vector3.right, out playerRayHit5, 10f, 1 << LayerMask.NameToLayer("LevelCollisions") ))
 						{
 							GameObject landingObject = playerRayHit5.collider.gameObject;
 								
@@ -3791,7 +3791,7 @@ public class PlayerControl : MonoBehaviour, IInputEventListener
 								Land( transform.position, landingRay, true );
 							}
 						}
-						else if(Physics.Raycast(transform.position, diagonalVector1, out playerRayHit6, 10f, LayerMask.NameToLayer("LevelCollision") ))
+						else if(Physics.Raycast(transform.position, diagonalVector1, out playerRayHit6, 10f, 1 << LayerMask.NameToLayer("LevelCollisions") ))
 						{
 							GameObject landingObject = playerRayHit6.collider.gameObject;
 								
@@ -3803,7 +3803,7 @@ public class PlayerControl : MonoBehaviour, IInputEventListener
 								Land( transform.position, landingRay, true );
 							}
 						}
-						else if(Physics.Raycast(transform.position, diagonalVector2, out playerRayHit7, 10f, LayerMask.NameToLayer("LevelCollision") ))
+						else if(Physics.Raycast(transform.position, diagonalVector2, out playerRayHit7, 10f, 1 << LayerMask.NameToLayer("LevelCollisions") ))
 						{
 							GameObject landingObject = playerRayHit7.collider.gameObject;
 								
@@ -3815,7 +3815,7 @@ public class PlayerControl : MonoBehaviour, IInputEventListener
 								Land( transform.position, landingRay, true );
 							}
 						}
-						else if(Physics.Raycast(transform.position, diagonalVector3, out playerRayHit8, 10f, LayerMask.NameToLayer("LevelCollision") ))
+						else if(Physics.Raycast(transform.position, diagonalVector3, out playerRayHit8, 10f, 1 << LayerMask.NameToLayer("LevelCollisions") ))
 						{
 							GameObject landingObject = playerRayHit8.collider.gameObject;
 								
@@ -3827,7 +3827,7 @@ public class PlayerControl : MonoBehaviour, IInputEventListener
 								Land( transform.position, landingRay, true );
 							}
 						}
-						else if(Physics.Raycast(transform.position, diagonalVector4, out playerRayHit9, 10f, LayerMask.NameToLayer("LevelCollision") ))
+						else if(Physics.Raycast(transform.position, diagonalVector4, out playerRayHit9, 10f, 1 << LayerMask.NameToLayer("LevelCollisions") ))
 						{
 							GameObject landingObject = playerRayHit9.collider.gameObject;
 								

@@ -1,5 +1,5 @@
 // Stand-in for Unity's physics: colliders as boxes by their world bounds, layers by name, raycasts, and
-// OnCollisionEnter when two colliders start to overlap. No forces.
+// OnCollisionEnter when two colliders start to overlap. A Rigidbody moves by the forces added to it; there is no gravity.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -81,11 +81,20 @@ namespace UnityEngine
 	/// <summary>A mesh collider: there are no meshes here, so its box is given as center and size.</summary>
 	public class MeshCollider : BoxCollider { }
 
+	/// <summary>A force changes the velocity over one physics step (mass 1); the body moves by its velocity, slowed by its drag.</summary>
 	public class Rigidbody : Component
 	{
 		public Vector3 velocity { get; set; }
 		public bool isKinematic { get; set; }
-		public void AddForce(float _x, float _y, float _z) { }
+		public float drag { get; set; }
+		public void AddForce(float _x, float _y, float _z) { if (!isKinematic) velocity += new Vector3(_x, _y, _z) * Time.fixedDeltaTime; }
+
+		internal override void EngineUpdate()
+		{
+			if (isKinematic) return;
+			transform.position += velocity * Time.deltaTime;
+			velocity *= Mathf.Clamp01(1.0f - drag * Time.deltaTime);
+		}
 	}
 
 	public struct RaycastHit
