@@ -16,9 +16,16 @@ namespace UnityEngine
 			set { if (sharedMaterials.Length > 0) sharedMaterials[0] = value; else sharedMaterials = new[] { value }; }
 		}
 		public Material material { get { return sharedMaterial; } set { sharedMaterial = value; } }
-		/// <summary>The local box that the renderer's mesh would fill; its world bounds follow the transform.</summary>
+		/// <summary>The local box that the renderer's mesh would fill (a particle system's: its particles, while any is alive); its world bounds follow the transform.</summary>
 		public Vector3 size { get; set; } = Vector3.one;
-		public Bounds bounds { get { return new Bounds(transform.position, Vector3.Scale(size, transform.lossyScale)); } }
+		public Bounds bounds
+		{
+			get
+			{
+				ParticleSystem ps = GetComponent<ParticleSystem>();
+				return new Bounds(transform.position, ps != null && !ps.IsAlive(false) ? Vector3.zero : Vector3.Scale(size, transform.lossyScale));
+			}
+		}
 	}
 
 	public class MeshRenderer : Renderer { }
@@ -75,6 +82,7 @@ namespace UnityEngine
 		public void Stop() { Stop(true); }
 		public void Stop(bool _withChildren)
 		{
+			m_Woken = true;
 			if (isPlaying) m_AliveLeft = startLifetime;
 			isPlaying = false;
 			if (_withChildren) foreach (ParticleSystem c in Children()) c.Stop(false);
