@@ -91,8 +91,8 @@ namespace UnityEngine
 		/// <summary>The folder that holds the game's Resources (src/Resources, copied beside the program).</summary>
 		public static string RootPath = Path.Combine(AppContext.BaseDirectory, "Resources");
 
-		/// <summary>Untyped: the asset at the path; missing art under Textures/ is a blank texture, as the asset there would be.</summary>
-		public static Object Load(string _path) { return Load(_path, _path.StartsWith("Textures/") ? typeof(Texture2D) : typeof(GameObject)); }
+		/// <summary>Untyped: the asset at the path; missing art under Textures/ (Materials/) is a blank texture (material), as the asset there would be.</summary>
+		public static Object Load(string _path) { return Load(_path, _path.StartsWith("Textures/") ? typeof(Texture2D) : _path.StartsWith("Materials/") ? typeof(Material) : typeof(GameObject)); }
 
 		public static Object Load(string _path, Type _type)
 		{

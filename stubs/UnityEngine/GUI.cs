@@ -9,7 +9,8 @@ namespace UnityEngine
 	public class GUIText : Behaviour
 	{
 		public string text { get; set; } = "";
-		public Material material { get; set; }
+		/// <summary>As in Unity, the font's material when none was set.</summary>
+		public Material material { get; set; } = new Material();
 		public Vector2 pixelOffset { get; set; }
 	}
 
