@@ -6,16 +6,8 @@ using Xunit;
 
 public class BossTests : GameTest
 {
-	PlayerControl Shiny { get { return World.Instance.GetPlayerScript(); } }
 	string Music { get { return GlobalManager.Instance.GetComponent<AudioSource>().clip.name; } }
 
-	void StartLevel(string _level)
-	{
-		BootToTitle();
-		GlobalManager.Instance.LoadLevel(_level);
-		Run("wait 7");
-		Assert.Equal(_level, Application.loadedLevelName);
-	}
 
 	static GameObject Get(string _name) { return GameObject.Find(_name); }
 

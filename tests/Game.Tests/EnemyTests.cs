@@ -6,15 +6,7 @@ using Xunit;
 /// the particle hazard in World02-05 and the culled groups in World02-08.</summary>
 public class EnemyTests : GameTest
 {
-	PlayerControl Shiny { get { return World.Instance.GetPlayerScript(); } }
 
-	void StartLevel(string _level)
-	{
-		BootToTitle();
-		GlobalManager.Instance.LoadLevel(_level);
-		Run("wait 7");
-		Assert.Equal(_level, Application.loadedLevelName);
-	}
 
 	/// <summary>Aims from the player at the world point and lets go, as a drag on the screen does.</summary>
 	void ThrowAt(Vector3 _target)

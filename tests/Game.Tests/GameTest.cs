@@ -49,6 +49,18 @@ public abstract class GameTest : IDisposable
 		Assert.Equal("SplashScreen", Application.loadedLevelName);
 	}
 
+	protected PlayerControl Shiny { get { return World.Instance.GetPlayerScript(); } }
+
+	/// <summary>Boots to the title, loads the level as the menu does and waits until the player is launched.</summary>
+	protected void StartLevel(string _level, bool _development = false)
+	{
+		if (_development) m_Player = new Player(m_DataPath, true);
+		BootToTitle();
+		GlobalManager.Instance.LoadLevel(_level);
+		Run("wait 7");
+		Assert.Equal(_level, Application.loadedLevelName);
+	}
+
 	/// <summary>Taps the screen where the main camera shows the world point.</summary>
 	protected void TapWorld(Vector3 _position)
 	{

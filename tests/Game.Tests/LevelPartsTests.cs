@@ -6,15 +6,7 @@ using Xunit;
 /// World02-05, the logical components in World02-06, the triggers in World02-07 and the environment pieces in World02-08.</summary>
 public class LevelPartsTests : GameTest
 {
-	PlayerControl Shiny { get { return World.Instance.GetPlayerScript(); } }
 
-	void StartLevel(string _level)
-	{
-		BootToTitle();
-		GlobalManager.Instance.LoadLevel(_level);
-		Run("wait 7");
-		Assert.Equal(_level, Application.loadedLevelName);
-	}
 
 	void WaitFor(Func<bool> _condition, float _seconds)
 	{

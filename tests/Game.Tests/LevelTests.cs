@@ -3,15 +3,7 @@ using Xunit;
 
 public class LevelTests : GameTest
 {
-	PlayerControl Shiny { get { return World.Instance.GetPlayerScript(); } }
 
-	void StartLevel(string _level)
-	{
-		BootToTitle();
-		GlobalManager.Instance.LoadLevel(_level);
-		Run("wait 7");
-		Assert.Equal(_level, Application.loadedLevelName);
-	}
 
 	void TapObject(string _name) { TapWorld(GameObject.Find(_name).transform.position); }
 
@@ -123,8 +115,7 @@ public class LevelTests : GameTest
 	[Fact]
 	public void GodModeIgnoresHits()
 	{
-		m_Player = new Player(m_DataPath, true);
-		StartLevel("JapaneseGarden-1");
+		StartLevel("JapaneseGarden-1", true);
 		Shiny.Hit(World.Instance.gameObject, true, false);
 		Assert.Equal(3, Shiny.Lives);
 	}

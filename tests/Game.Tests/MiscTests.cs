@@ -6,16 +6,7 @@ using Xunit;
 /// <summary>Sound, pooling, device and edition switches, debug tools, widgets and decor, each where the game holds it.</summary>
 public class MiscTests : GameTest
 {
-	PlayerControl Shiny { get { return World.Instance.GetPlayerScript(); } }
 
-	void StartLevel(string _level, bool _development = false)
-	{
-		if (_development) m_Player = new Player(m_DataPath, true);
-		BootToTitle();
-		GlobalManager.Instance.LoadLevel(_level);
-		Run("wait 7");
-		Assert.Equal(_level, Application.loadedLevelName);
-	}
 
 	/// <summary>The scene's object of that name, active or not.</summary>
 	static GameObject Find(string _name)

@@ -4,15 +4,7 @@ using Xunit;
 /// <summary>The player's abilities, each played in the stand-in level that holds what it needs.</summary>
 public class PlayerAbilityTests : GameTest
 {
-	PlayerControl Shiny { get { return World.Instance.GetPlayerScript(); } }
 
-	void StartLevel(string _level)
-	{
-		BootToTitle();
-		GlobalManager.Instance.LoadLevel(_level);
-		Run("wait 7");
-		Assert.Equal(_level, Application.loadedLevelName);
-	}
 
 	static Vector3 At(string _name) { return GameObject.Find(_name).transform.position; }
 

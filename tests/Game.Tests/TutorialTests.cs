@@ -5,16 +5,10 @@ using Xunit;
 /// <summary>Tutorials, info panels and cinematics in the stand-in level World03-01 (the player lands at x=20).</summary>
 public class TutorialTests : GameTest
 {
-	PlayerControl Shiny { get { return World.Instance.GetPlayerScript(); } }
 	TutorialsManager Tutorials { get { return World.Instance.GetTutorialManager(); } }
 	Transform Window { get { return ((UIRoot)System.Array.Find(Object.FindObjectsOfTypeIncludingAssets(typeof(UIRoot)), r => r.name == "TutorialWindowUIRoot(2D)(Clone)")).transform; } }
 
-	void StartLevel()
-	{
-		BootToTitle();
-		GlobalManager.Instance.LoadLevel("World03-01");
-		Run("wait 7");
-	}
+	void StartLevel() { StartLevel("World03-01"); }
 
 	Transform Part(string _path) { return Window.FindChild("Camera/" + _path); }
 	string Text { get { return Part("Anchor-Tutorial/Panel/Label").GetComponent<UILabel>().text; } }
