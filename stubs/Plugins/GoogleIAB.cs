@@ -4,8 +4,6 @@ using System.Collections.Generic;
 
 public static class GoogleIAB
 {
-	private static List<GooglePurchase> mPurchases = new List<GooglePurchase>();
-
 	public static void init(string publicKey)
 	{
 		UnityEngine.Debug.Log("GoogleIAB: init");
@@ -14,20 +12,14 @@ public static class GoogleIAB
 
 	public static void queryInventory(string[] skus)
 	{
-		UnityEngine.Debug.Log("GoogleIAB: queryInventory of " + string.Join(", ", skus) + ": " + mPurchases.Count + " purchases");
-		GoogleIABManager.RaiseQueryInventorySucceeded(new List<GooglePurchase>(mPurchases), new List<GoogleSkuInfo>());
+		UnityEngine.Debug.Log("GoogleIAB: queryInventory of " + string.Join(", ", skus) + ": 0 purchases");
+		GoogleIABManager.RaiseQueryInventorySucceeded(new List<GooglePurchase>(), new List<GoogleSkuInfo>());
 	}
 
 	public static void purchaseProduct(string sku)
 	{
 		UnityEngine.Debug.Log("GoogleIAB: purchaseProduct " + sku + ": not bought");
 		GoogleIABManager.RaisePurchaseFailed("Purchase of " + sku + " failed: this store sells nothing");
-	}
-
-	// Only tests call this: the purchase is reported by the following inventory queries.
-	public static void addPurchaseForTest(GooglePurchase purchase)
-	{
-		mPurchases.Add(purchase);
 	}
 }
 

@@ -7,10 +7,10 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+	public enum WrapMode { Default = 0, Loop = 2, PingPong = 4, ClampForever = 8 }
 	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
 	public enum QueueMode { CompleteOthers = 0, PlayNow = 2 }
-	public enum AnimationBlendMode { Blend = 0, Additive = 1 }
+	public enum AnimationBlendMode { Additive = 1 }
 
 	public class AnimationEvent
 	{
@@ -61,11 +61,9 @@ namespace UnityEngine
 		public string name { get; set; }
 		public float time { get; set; }
 		public float speed { get; set; } = 1.0f;
-		public float weight { get; set; } = 1.0f;
 		public int layer { get; set; }
 		public WrapMode wrapMode { get; set; }
 		public AnimationBlendMode blendMode { get; set; }
-		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 		public float length { get { return clip.length; } }
 		public float normalizedTime { get { return time / length; } set { time = value * length; } }
 		public void AddMixingTransform(Transform _mix) { }
@@ -103,7 +101,6 @@ namespace UnityEngine
 
 		public bool Play() { return clip != null && Play(clip.name, PlayMode.StopSameLayer); }
 		public bool Play(string _name) { return Play(_name, PlayMode.StopSameLayer); }
-		public bool Play(PlayMode _mode) { return clip != null && Play(clip.name, _mode); }
 		public bool Play(string _name, PlayMode _mode)
 		{
 			AnimationState s = this[_name];
@@ -122,9 +119,6 @@ namespace UnityEngine
 
 		public void CrossFade(string _name) { Play(_name); }
 		public void CrossFade(string _name, float _fadeLength) { Play(_name); }
-		public void CrossFade(string _name, float _fadeLength, PlayMode _mode) { Play(_name, _mode); }
-		public void Blend(string _name) { AnimationState s = this[_name]; if (s != null) s.m_Enabled = true; }
-		public void Blend(string _name, float _targetWeight, float _fadeLength) { Blend(_name); }
 
 		public AnimationState PlayQueued(string _name) { return PlayQueued(_name, QueueMode.CompleteOthers); }
 		public AnimationState PlayQueued(string _name, QueueMode _queue)
@@ -136,16 +130,11 @@ namespace UnityEngine
 			return s;
 		}
 		public AnimationState CrossFadeQueued(string _name) { return PlayQueued(_name); }
-		public AnimationState CrossFadeQueued(string _name, float _fadeLength) { return PlayQueued(_name); }
-		public AnimationState CrossFadeQueued(string _name, float _fadeLength, QueueMode _queue) { return PlayQueued(_name, _queue); }
 
 		bool LayerPlaying(int _layer) { return States.Values.Any(o => o.m_Enabled && o.layer == _layer); }
 
 		public void Stop() { foreach (AnimationState s in States.Values) { s.m_Enabled = false; s.time = 0.0f; } m_Queue.Clear(); }
-		public void Stop(string _name) { AnimationState s = this[_name]; if (s != null) { s.m_Enabled = false; s.time = 0.0f; } }
 		public void Rewind() { foreach (AnimationState s in States.Values) s.time = 0.0f; }
-		public void Rewind(string _name) { AnimationState s = this[_name]; if (s != null) s.time = 0.0f; }
-		public void Sample() { }
 
 		internal override void OnEngineEnable()
 		{

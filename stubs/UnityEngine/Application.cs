@@ -14,20 +14,15 @@ namespace UnityEngine
 		Catalan = 5, Dutch = 9, English = 10, French = 14, German = 15, Japanese = 22, Spanish = 34, Unknown = 42
 	}
 
-	public class AsyncOperation
-	{
-		public bool isDone { get { return !Host.IsLoading; } }
-	}
+	public class AsyncOperation { }
 
 	public static class Application
 	{
 		internal static string s_PersistentDataPath = ".";
 		internal static string s_LoadedLevelName = "";
-		internal static int s_LoadedLevel;
 
 		public static string persistentDataPath { get { return s_PersistentDataPath; } }
 		public static string loadedLevelName { get { return s_LoadedLevelName; } }
-		public static int loadedLevel { get { return s_LoadedLevel; } }
 		public static bool isLoadingLevel { get { return Host.IsLoading; } }
 		public static bool isEditor { get { return false; } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
@@ -80,9 +75,7 @@ namespace UnityEngine
 		static float s_TimeScale = 1.0f;
 		public static float deltaTime { get; private set; }
 		public static float time { get; private set; }
-		public static float timeSinceLevelLoad { get { return time; } }
 		public static float realtimeSinceStartup { get; private set; }
-		public static float unscaledDeltaTime { get { return Host.FRAME_TIME; } }
 		public static float fixedDeltaTime { get; set; } = Host.FRAME_TIME;
 		public static float timeScale { get { return s_TimeScale; } set { s_TimeScale = value; } }
 		public static int frameCount { get; private set; }
@@ -117,10 +110,7 @@ namespace UnityEngine
 		public static void LogWarning(object _message) { LogHandler("Warning: " + Format(_message)); }
 		public static void LogError(object _message) { LogHandler("Error: " + Format(_message)); }
 		public static void Break() { }
-		public static void DrawLine(Vector3 _start, Vector3 _end) { }
-		public static void DrawLine(Vector3 _start, Vector3 _end, Color _color) { }
 		public static void DrawLine(Vector3 _start, Vector3 _end, Color _color, float _duration) { }
-		public static void DrawRay(Vector3 _start, Vector3 _dir) { }
 		public static void DrawRay(Vector3 _start, Vector3 _dir, Color _color) { }
 		public static void DrawRay(Vector3 _start, Vector3 _dir, Color _color, float _duration) { }
 
@@ -133,7 +123,7 @@ namespace UnityEngine
 		public static int height { get; set; } = 720;
 	}
 
-	public enum DeviceType { Unknown = 0, Handheld = 1, Console = 2, Desktop = 3 }
+	public enum DeviceType { Handheld = 1 }
 
 	public static class SystemInfo
 	{

@@ -69,9 +69,6 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		readonly Dictionary<string, Color> m_Colors = new Dictionary<string, Color>();
-		public Texture mainTexture { get; set; }
-		public Material() { }
-		public Material(Material _source) { name = _source.name; foreach (var kv in _source.m_Colors) m_Colors[kv.Key] = kv.Value; mainTexture = _source.mainTexture; }
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public Color GetColor(string _property) { Color c; return m_Colors.TryGetValue(_property, out c) ? c : Color.white; }
 		public void SetColor(string _property, Color _color) { m_Colors[_property] = _color; }

@@ -1,7 +1,7 @@
 // Stand-in for Unity's audio: AudioSource and AudioListener keep their state (playing while the clip's length runs).
 namespace UnityEngine
 {
-	public enum AudioRolloffMode { Logarithmic = 0, Linear = 1, Custom = 2 }
+	public enum AudioRolloffMode { Logarithmic = 0 }
 
 	public class AudioSource : Behaviour
 	{
@@ -9,7 +9,6 @@ namespace UnityEngine
 		public float volume { get; set; } = 1.0f;
 		public float pitch { get; set; } = 1.0f;
 		public bool loop { get; set; }
-		public bool mute { get; set; }
 		public bool playOnAwake { get; set; } = true;
 		public int priority { get; set; } = 128;
 		public float spread { get; set; }
@@ -60,9 +59,5 @@ namespace UnityEngine
 		}
 	}
 
-	public class AudioListener : Behaviour
-	{
-		public static float volume { get; set; } = 1.0f;
-		public static bool pause { get; set; }
-	}
+	public class AudioListener : Behaviour { }
 }

@@ -13,28 +13,22 @@ namespace UnityEngine
 		public Transform transform { get { return m_GameObject.transform; } }
 		public override string name { get { return m_GameObject.name; } set { m_GameObject.name = value; } }
 		public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
-		public bool CompareTag(string _tag) { return m_GameObject.CompareTag(_tag); }
 
 		public Animation animation { get { return m_GameObject.animation; } }
 		public AudioSource audio { get { return m_GameObject.audio; } }
 		public Camera camera { get { return m_GameObject.camera; } }
 		public Collider collider { get { return m_GameObject.collider; } }
 		public Renderer renderer { get { return m_GameObject.renderer; } }
-		public Rigidbody rigidbody { get { return m_GameObject.rigidbody; } }
-		public Light light { get { return m_GameObject.light; } }
-		public GUIText guiText { get { return m_GameObject.guiText; } }
 		public ParticleSystem particleSystem { get { return m_GameObject.particleSystem; } }
 
 		public Component GetComponent(Type _type) { return m_GameObject.GetComponent(_type); }
 		public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
-		public Component GetComponent(string _type) { return m_GameObject.GetComponent(_type); }
 		public T GetComponentInChildren<T>() { return m_GameObject.GetComponentInChildren<T>(); }
 		public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
 		public T[] GetComponentsInChildren<T>() { return m_GameObject.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool _includeInactive) { return m_GameObject.GetComponentsInChildren<T>(_includeInactive); }
 
 		public void SendMessage(string _methodName) { m_GameObject.SendMessage(_methodName); }
-		public void SendMessage(string _methodName, object _value) { m_GameObject.SendMessage(_methodName, _value); }
 		public void SendMessage(string _methodName, SendMessageOptions _options) { m_GameObject.SendMessage(_methodName, _options); }
 		public void SendMessage(string _methodName, object _value, SendMessageOptions _options) { m_GameObject.SendMessage(_methodName, _value, _options); }
 
@@ -59,14 +53,9 @@ namespace UnityEngine
 				Host.RefreshEnabled(this);
 			}
 		}
-
-		public bool isActiveAndEnabled { get { return m_Enabled && gameObject.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour
 	{
-		public bool useGUILayout { get; set; }
-
-		public static void print(object _message) { Debug.Log(_message); }
 	}
 }

@@ -17,7 +17,6 @@ namespace UnityEngine
 		internal bool m_WasActive;
 		string m_Tag = "Untagged";
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string _name) : this(_name, new Type[0]) { }
 		public GameObject(string _name, params Type[] _components)
 		{
@@ -52,7 +51,6 @@ namespace UnityEngine
 			}
 		}
 		public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
-		public bool isStatic { get; set; }
 
 		public bool CompareTag(string _tag) { return m_Tag == _tag; }
 
@@ -80,7 +78,6 @@ namespace UnityEngine
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
-		public Light light { get { return GetComponent<Light>(); } }
 		public GUIText guiText { get { return GetComponent<GUIText>(); } }
 		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 
@@ -101,7 +98,6 @@ namespace UnityEngine
 			return c;
 		}
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
-		public Component AddComponent(string _className) { return AddComponent(Host.FindType(_className)); }
 
 		public Component GetComponent(Type _type)
 		{
@@ -109,10 +105,8 @@ namespace UnityEngine
 			return null;
 		}
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-		public Component GetComponent(string _type) { return m_Components.FirstOrDefault(c => !c.m_Destroyed && c.GetType().Name == _type); }
 
 		public T[] GetComponents<T>() { return m_Components.Where(c => !c.m_Destroyed && c is T).Cast<T>().ToArray(); }
-		public Component[] GetComponents(Type _type) { return m_Components.Where(c => !c.m_Destroyed && _type.IsInstanceOfType(c)).ToArray(); }
 
 		public T GetComponentInChildren<T>()
 		{
@@ -157,12 +151,6 @@ namespace UnityEngine
 				Debug.LogError("SendMessage " + _methodName + " has no receiver! (" + name + ")");
 		}
 
-		public void BroadcastMessage(string _methodName, object _value, SendMessageOptions _options)
-		{
-			foreach (Transform child in transform.m_Children.ToArray()) child.gameObject.BroadcastMessage(_methodName, _value, SendMessageOptions.DontRequireReceiver);
-			SendMessage(_methodName, _value, SendMessageOptions.DontRequireReceiver);
-		}
-
 		public static GameObject Find(string _name)
 		{
 			if (_name.Contains('/'))
@@ -180,7 +168,6 @@ namespace UnityEngine
 		}
 
 		public static GameObject FindGameObjectWithTag(string _tag) { return FindGameObjectsWithTag(_tag).FirstOrDefault(); }
-		public static GameObject FindWithTag(string _tag) { return FindGameObjectWithTag(_tag); }
 		public static GameObject[] FindGameObjectsWithTag(string _tag)
 		{
 			return Host.SceneObjects().Where(go => go.m_Tag == _tag && go.activeInHierarchy).ToArray();

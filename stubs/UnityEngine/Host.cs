@@ -37,7 +37,6 @@ namespace UnityEngine
 			QuitRequested = false;
 			Application.s_PersistentDataPath = _persistentDataPath;
 			Application.s_LoadedLevelName = "";
-			Application.s_LoadedLevel = 0;
 			Debug.s_IsDebugBuild = _development;
 			Time.Reset();
 			Input.Reset();
@@ -194,7 +193,6 @@ namespace UnityEngine
 			foreach (GameObject go in s_Objects.ToArray())
 				if (!go.m_Destroyed && go.transform.parent == null && !go.m_DontDestroyOnLoad) DestroyNow(go);
 			Application.s_LoadedLevelName = _name;
-			Application.s_LoadedLevel++;
 			bool found = SceneLoader != null && SceneLoader(_name);
 			if (!found) Debug.Log("Scene '" + _name + "' has no file: the scene is left empty.");
 		}

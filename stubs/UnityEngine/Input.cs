@@ -1,10 +1,9 @@
 // Stand-in for Unity's Input: keys, gamepad buttons and axes, and touches, all set by the host for the current frame.
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
-	public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
+	public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3 }
 
 	public enum KeyCode
 	{
@@ -18,7 +17,6 @@ namespace UnityEngine
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
 		public TouchPhase phase { get; set; }
 		public int tapCount { get; set; }
 	}

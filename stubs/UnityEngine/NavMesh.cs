@@ -6,7 +6,6 @@ namespace UnityEngine
 	{
 		public Vector3 position { get; set; }
 		public bool hit { get; set; }
-		public float distance { get; set; }
 	}
 
 	public class NavMeshPath
@@ -51,8 +50,6 @@ namespace UnityEngine
 			return true;
 		}
 		public void Stop() { isStopped = true; m_Velocity = Vector3.zero; }
-		public void Stop(bool _stopUpdates) { Stop(); }
-		public void Resume() { isStopped = false; }
 		/// <summary>Clears the path; the velocity is kept until the agent's next step, as in Unity.</summary>
 		public void ResetPath() { hasPath = false; }
 

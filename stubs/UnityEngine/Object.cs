@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSave = 4, NotEditable = 8, HideAndDontSave = 13 }
+	public enum HideFlags { HideAndDontSave = 13 }
 
 	public class Object
 	{
@@ -17,7 +17,6 @@ namespace UnityEngine
 		public virtual string name { get { return m_Name; } set { m_Name = value ?? ""; } }
 		public HideFlags hideFlags { get; set; }
 
-		public int GetInstanceID() { return m_InstanceId; }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 		public override int GetHashCode() { return m_InstanceId; }
 		public override bool Equals(object _other) { return _other is Object o ? this == o : _other == null && IsNull(this); }
@@ -51,7 +50,6 @@ namespace UnityEngine
 			Host.ScheduleDestroy(_obj, _delay);
 		}
 		public static void DestroyImmediate(Object _obj) { if (!IsNull(_obj)) Host.DestroyNow(_obj); }
-		public static void DestroyImmediate(Object _obj, bool _allowAssets) { DestroyImmediate(_obj); }
 
 		public static void DontDestroyOnLoad(Object _target)
 		{
@@ -60,7 +58,6 @@ namespace UnityEngine
 		}
 
 		public static Object FindObjectOfType(Type _type) { return FindObjectsOfType(_type).FirstOrDefault(); }
-		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 
 		public static Object[] FindObjectsOfType(Type _type)
 		{

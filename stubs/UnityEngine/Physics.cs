@@ -15,7 +15,6 @@ namespace UnityEngine
 		};
 
 		int m_Mask;
-		public int value { get { return m_Mask; } set { m_Mask = value; } }
 		public static implicit operator int(LayerMask _mask) { return _mask.m_Mask; }
 		public static implicit operator LayerMask(int _value) { return new LayerMask { m_Mask = _value }; }
 
@@ -24,15 +23,12 @@ namespace UnityEngine
 			int i = System.Array.IndexOf(s_Names, _layerName);
 			return string.IsNullOrEmpty(_layerName) ? -1 : i;
 		}
-
-		public static string LayerToName(int _layer) { return _layer >= 0 && _layer < s_Names.Length ? s_Names[_layer] : ""; }
 	}
 
 	public class Collider : Component
 	{
 		bool m_Enabled = true;
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-		public bool isTrigger { get; set; }
 		internal virtual Vector3 LocalCenter { get { return Vector3.zero; } }
 		internal virtual Vector3 LocalSize { get { return Vector3.one; } }
 
@@ -60,26 +56,6 @@ namespace UnityEngine
 		internal override Vector3 LocalCenter { get { return center; } }
 		internal override Vector3 LocalSize { get { return size; } }
 	}
-
-	public class SphereCollider : Collider
-	{
-		public Vector3 center { get; set; } = Vector3.zero;
-		public float radius { get; set; } = 0.5f;
-		internal override Vector3 LocalCenter { get { return center; } }
-		internal override Vector3 LocalSize { get { return Vector3.one * radius * 2.0f; } }
-	}
-
-	public class CapsuleCollider : Collider
-	{
-		public Vector3 center { get; set; } = Vector3.zero;
-		public float radius { get; set; } = 0.5f;
-		public float height { get; set; } = 2.0f;
-		internal override Vector3 LocalCenter { get { return center; } }
-		internal override Vector3 LocalSize { get { return new Vector3(radius * 2.0f, Mathf.Max(height, radius * 2.0f), radius * 2.0f); } }
-	}
-
-	/// <summary>A mesh collider: there are no meshes here, so its box is given as center and size.</summary>
-	public class MeshCollider : BoxCollider { }
 
 	/// <summary>A force changes the velocity over one physics step (mass 1); the body moves by its velocity, slowed by its drag.</summary>
 	public class Rigidbody : Component
@@ -110,12 +86,10 @@ namespace UnityEngine
 	{
 		public Collider collider { get; internal set; }
 		public Transform transform { get { return collider.transform; } }
-		public GameObject gameObject { get { return collider.gameObject; } }
 	}
 
 	public static class Physics
 	{
-		public const int DefaultRaycastLayers = -5;
 		static readonly HashSet<(Collider, Collider)> s_Touching = new HashSet<(Collider, Collider)>();
 
 		static IEnumerable<Collider> Live(int _layerMask)
@@ -141,7 +115,6 @@ namespace UnityEngine
 			}
 			return hits.OrderBy(h => h.distance).ToArray();
 		}
-		public static RaycastHit[] RaycastAll(Ray _ray, float _distance) { return RaycastAll(_ray, _distance, DefaultRaycastLayers); }
 
 		public static bool Raycast(Ray _ray, out RaycastHit _hit, float _distance, int _layerMask)
 		{
@@ -150,14 +123,9 @@ namespace UnityEngine
 			return hits.Length > 0;
 		}
 		public static bool Raycast(Ray _ray, float _distance, int _layerMask) { RaycastHit h; return Raycast(_ray, out h, _distance, _layerMask); }
-		public static bool Raycast(Ray _ray, out RaycastHit _hit, float _distance) { return Raycast(_ray, out _hit, _distance, DefaultRaycastLayers); }
 		public static bool Raycast(Vector3 _origin, Vector3 _direction, out RaycastHit _hit, float _distance, int _layerMask)
 		{
 			return Raycast(new Ray(_origin, _direction), out _hit, _distance, _layerMask);
-		}
-		public static bool Raycast(Vector3 _origin, Vector3 _direction, float _distance, int _layerMask)
-		{
-			RaycastHit h; return Raycast(new Ray(_origin, _direction), out h, _distance, _layerMask);
 		}
 
 		static Vector3 Normal(Bounds _b, Vector3 _p, Vector3 _dir)

@@ -37,24 +37,16 @@ namespace UnityEngine
 		public static bool HasKey(string _key) { return s_Values.ContainsKey(_key); }
 		public static void DeleteKey(string _key) { if (s_Values.Remove(_key)) Write(); }
 		public static void DeleteAll() { s_Values.Clear(); Write(); }
-		public static void Save() { Write(); }
 
-		public static int GetInt(string _key) { return GetInt(_key, 0); }
 		public static int GetInt(string _key, int _default)
 		{
 			string v; int i;
 			return s_Values.TryGetValue(_key, out v) && int.TryParse(v, NumberStyles.Integer, CultureInfo.InvariantCulture, out i) ? i : _default;
 		}
-		public static float GetFloat(string _key, float _default)
-		{
-			string v; float f;
-			return s_Values.TryGetValue(_key, out v) && float.TryParse(v, NumberStyles.Float, CultureInfo.InvariantCulture, out f) ? f : _default;
-		}
 		public static string GetString(string _key) { return GetString(_key, ""); }
 		public static string GetString(string _key, string _default) { string v; return s_Values.TryGetValue(_key, out v) ? v : _default; }
 
 		public static void SetInt(string _key, int _value) { s_Values[_key] = _value.ToString(CultureInfo.InvariantCulture); Write(); }
-		public static void SetFloat(string _key, float _value) { s_Values[_key] = _value.ToString(CultureInfo.InvariantCulture); Write(); }
 		public static void SetString(string _key, string _value) { s_Values[_key] = _value ?? ""; Write(); }
 	}
 }

@@ -3,7 +3,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum LightType { Spot = 0, Directional = 1, Point = 2 }
+	public enum LightType { Directional = 1, Point = 2 }
 
 	public class Renderer : Component
 	{
@@ -29,7 +29,6 @@ namespace UnityEngine
 	}
 
 	public class MeshRenderer : Renderer { }
-	public class SkinnedMeshRenderer : Renderer { }
 
 	public class TrailRenderer : Renderer
 	{
@@ -49,7 +48,6 @@ namespace UnityEngine
 		public LightType type { get; set; } = LightType.Point;
 		public Color color { get; set; } = Color.white;
 		public float intensity { get; set; } = 1.0f;
-		public float range { get; set; } = 10.0f;
 
 		public static Light[] GetLights(LightType _type, int _layer)
 		{
@@ -64,10 +62,7 @@ namespace UnityEngine
 		public float duration { get; set; } = 1.0f;
 		public float startLifetime { get; set; } = 1.0f;
 		public float startSpeed { get; set; } = 1.0f;
-		public float startSize { get; set; } = 1.0f;
-		public float emissionRate { get; set; } = 10.0f;
 		public bool isPlaying { get; private set; }
-		public bool isStopped { get { return !isPlaying && m_AliveLeft <= 0.0f; } }
 		public float time { get; private set; }
 		float m_AliveLeft;
 		bool m_Woken;

@@ -17,7 +17,6 @@ namespace UnityEngine
 		public Vector3 localPosition { get { return m_LocalPosition; } set { m_LocalPosition = value; } }
 		public Quaternion localRotation { get { return m_LocalRotation; } set { m_LocalRotation = value; } }
 		public Vector3 localScale { get { return m_LocalScale; } set { m_LocalScale = value; } }
-		public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { m_LocalRotation = Quaternion.Euler(value); } }
 
 		public Transform parent
 		{
@@ -98,7 +97,6 @@ namespace UnityEngine
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
 		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
 
 		public Vector3 TransformPoint(Vector3 _position)
 		{
@@ -113,18 +111,8 @@ namespace UnityEngine
 			return new Vector3(Div(p.x, m_LocalScale.x), Div(p.y, m_LocalScale.y), Div(p.z, m_LocalScale.z));
 		}
 
-		public Vector3 TransformDirection(Vector3 _direction) { return rotation * _direction; }
-		public Vector3 InverseTransformDirection(Vector3 _direction) { return Quaternion.Inverse(rotation) * _direction; }
-
-		public void Translate(Vector3 _translation) { Translate(_translation, Space.Self); }
-		public void Translate(Vector3 _translation, Space _relativeTo)
-		{
-			position += _relativeTo == Space.World ? _translation : TransformDirection(_translation);
-		}
-
 		public void Rotate(float _x, float _y, float _z) { Rotate(new Vector3(_x, _y, _z), Space.Self); }
 		public void Rotate(float _x, float _y, float _z, Space _relativeTo) { Rotate(new Vector3(_x, _y, _z), _relativeTo); }
-		public void Rotate(Vector3 _eulerAngles) { Rotate(_eulerAngles, Space.Self); }
 		public void Rotate(Vector3 _eulerAngles, Space _relativeTo)
 		{
 			Quaternion q = Quaternion.Euler(_eulerAngles);
@@ -134,12 +122,6 @@ namespace UnityEngine
 
 		/// <summary>Unity 3's RotateAround(axis, angle): about a world axis through the object's own position.</summary>
 		public void RotateAround(Vector3 _axis, float _angle) { rotation = Quaternion.AngleAxis(_angle, _axis) * rotation; }
-		public void RotateAround(Vector3 _point, Vector3 _axis, float _angle)
-		{
-			Quaternion q = Quaternion.AngleAxis(_angle, _axis);
-			position = _point + q * (position - _point);
-			rotation = q * rotation;
-		}
 		/// <summary>Unity 3's RotateAroundLocal(axis, angle): about an axis given in local space.</summary>
 		public void RotateAroundLocal(Vector3 _axis, float _angle) { m_LocalRotation = m_LocalRotation * Quaternion.AngleAxis(_angle, _axis); }
 
@@ -149,9 +131,5 @@ namespace UnityEngine
 			Vector3 dir = _worldPosition - position;
 			if (dir.sqrMagnitude > 0.0f) rotation = Quaternion.LookRotation(dir, _worldUp);
 		}
-		public void LookAt(Transform _target) { LookAt(_target.position); }
-
-		public void DetachChildren() { foreach (Transform c in m_Children.ToArray()) c.parent = null; }
-		public bool IsChildOf(Transform _parent) { return this == _parent || (m_Parent != null && m_Parent.IsChildOf(_parent)); }
 	}
 }

@@ -34,7 +34,6 @@ public abstract class GameTest : IDisposable
 		const BindingFlags STATIC = BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public;
 		foreach (FieldInfo f in typeof(GoogleIABManager).GetFields(STATIC))
 			if (typeof(Delegate).IsAssignableFrom(f.FieldType)) f.SetValue(null, null);
-		((IList)typeof(GoogleIAB).GetField("mPurchases", STATIC).GetValue(null)).Clear();
 		typeof(PlayGameServices).GetField("mSignedIn", STATIC).SetValue(null, false);
 		((IList)typeof(PlayGameServices).GetField("mUnlocked", STATIC).GetValue(null)).Clear();
 	}
