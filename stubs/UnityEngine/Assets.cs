@@ -104,7 +104,7 @@ namespace UnityEngine
 			}
 			else if ((_type == typeof(GameObject) || _type == typeof(Object)) && File.Exists(file + ".prefab"))
 			{
-				found = SceneFile.LoadPrefab(file + ".prefab", last);
+				found = SceneFile.LoadPrefab(file + ".prefab");
 			}
 			if (found == null) found = Placeholder(_type, last);
 			s_Loaded[key] = found;

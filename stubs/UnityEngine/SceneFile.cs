@@ -31,12 +31,9 @@ namespace UnityEngine
 			Host.FinishLoading(created);
 		}
 
-		internal static GameObject LoadPrefab(string _path, string _name)
+		internal static GameObject LoadPrefab(string _path)
 		{
-			List<GameObject> created = Read(_path, true);
-			GameObject root = created.FirstOrDefault(go => go.transform.parent == null);
-			if (root == null) return null;
-			return root;
+			return Read(_path, true).FirstOrDefault(go => go.transform.parent == null);
 		}
 
 		static List<GameObject> Read(string _path, bool _asset)
@@ -169,7 +166,7 @@ namespace UnityEngine
 					Type element = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
 					list = Grow(list, type, element, index + 1);
 					SetValue(member, target, list);
-					if (last) { SetItem(list, index, element, value, _where, _refs); return; }
+					if (last) { ((IList)list)[index] = Convert(value, element, _where); return; }
 					object item = ((IList)list)[index];
 					if (item == null) { item = NewInstance(element); ((IList)list)[index] = item; }
 					target = item;
@@ -177,7 +174,7 @@ namespace UnityEngine
 				}
 				if (last)
 				{
-					if (IsReference(value, type)) _refs.Add(new Pending { m_Target = target, m_Member = member, m_Value = value, m_Line = LineOf(_where) });
+					if (IsReference(value)) _refs.Add(new Pending { m_Target = target, m_Member = member, m_Value = value, m_Line = LineOf(_where) });
 					else
 					{
 						object converted = Convert(value, type, _where);
@@ -193,7 +190,7 @@ namespace UnityEngine
 
 		static int LineOf(string _where) { return int.Parse(_where.Substring(_where.LastIndexOf(':') + 1)); }
 
-		static bool IsReference(string _value, Type _type)
+		static bool IsReference(string _value)
 		{
 			return _value.Split(';').Any(v => v.Trim().StartsWith("@"));
 		}
@@ -211,11 +208,6 @@ namespace UnityEngine
 			IList l = (IList)_list ?? (IList)Activator.CreateInstance(_type);
 			while (l.Count < _count) l.Add(_element.IsValueType ? Activator.CreateInstance(_element) : null);
 			return l;
-		}
-
-		static void SetItem(object _list, int _index, Type _element, string _value, string _where, List<Pending> _refs)
-		{
-			((IList)_list)[_index] = Convert(_value, _element, _where);
 		}
 
 		static MemberInfo FindMember(Type _type, string _name)
