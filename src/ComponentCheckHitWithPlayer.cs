@@ -33,6 +33,8 @@ public class ComponentCheckHitWithPlayer : MonoBehaviour
 
 	void Update () 
     {
+        if (!World.isLoaded) return;
+
         // Dying enemies stop hitting entirely, so no OnHitPlayer events are sent while
         // ComponentCore counts down to respawn or release.
         if ( m_ComponentCore.Dying )

@@ -76,6 +76,8 @@ public class ComponentLaunchObjectToTarget : MonoBehaviour
 	//-----------------------------------------------------------------------------
 	void LateUpdate()
 	{
+		if (!World.isLoaded) return;
+
 		if(m_ComponentCore.Dying)
 			return;
 

@@ -45,7 +45,7 @@ public class PoolableSound : PoolableObject {
 		}
 		
 		if(m_AudioSource!=null && m_CurrentClip!=null) {
-		    m_AudioSource.volume = m_fVolume;
+		    m_AudioSource.volume = (GlobalManager.isLoaded && !GlobalManager.Instance.IsSoundEnabled()) ? 0.0f : m_fVolume;
 		    m_AudioSource.priority = m_iPriority;
 			// Distances and clip are pushed only when the clip changes, while volume and priority
 			// are reapplied every frame.

@@ -359,7 +359,8 @@ public class World : MonoBehaviour, IInputEventListener {
 	}
 	
 	private void OnDisable() {
-        InputManager.Instance.UnregisterListener(this);
+        if (InputManager.isLoaded)
+            InputManager.Instance.UnregisterListener(this);
 	}
 	
 	// Update is called once per frame

@@ -83,6 +83,10 @@ public class LevelPartsTests : GameTest
 		WaitFor(() => Shiny.Lives == 1, 6.0f);
 		Run("wait 0.2");
 		Assert.Null(Active<PoolableObject>(p => p.name.StartsWith("Bullet") && Vector3.Distance(p.transform.position, Shiny.Position) < 3.0f));
+		WaitFor(() => Shiny.IsDying(), 6.0f);
+		Run("wait 6");
+		Assert.Equal(3, Shiny.Lives);
+		Assert.False(Logged("Error:"));
 	}
 
 	[Fact]

@@ -59,6 +59,7 @@ public class LevelTests : GameTest
 
 		Run("send NextButton OnClick", "wait 2");
 		Assert.Equal("JapaneseGarden-2", Application.loadedLevelName);
+		Assert.False(Logged("Error:"));
 	}
 
 	[Fact]
@@ -79,6 +80,10 @@ public class LevelTests : GameTest
 		Assert.True(data.Completed);
 		Assert.False(data.CoinsStar);
 		Assert.True(data.TimeStar);
+
+		Run("send HomeButton OnClick", "wait 2");
+		Assert.Equal("MainMenu", Application.loadedLevelName);
+		Assert.False(Logged("Error:"));
 	}
 
 	[Fact]
@@ -110,6 +115,7 @@ public class LevelTests : GameTest
 		Run("wait 6");
 		Assert.NotSame(first, Shiny);
 		Assert.Equal(3, Shiny.Lives);
+		Assert.False(Logged("Error:"));
 	}
 
 	[Fact]
@@ -148,9 +154,12 @@ public class LevelTests : GameTest
 		Run("send ResumeButton OnClick");
 		Assert.False(World.Instance.IsPaused());
 		Assert.Equal(1.0f, Time.timeScale);
-		Run("send PauseButton OnClick", "send HomeButton OnClick", "wait 1");
+		Run("send PauseButton OnClick", "send RestartButton OnClick", "wait 1");
+		Assert.Equal("JapaneseGarden-1", Application.loadedLevelName);
+		Run("wait 6", "send PauseButton OnClick", "send HomeButton OnClick", "wait 1");
 		Assert.Equal("MainMenu", Application.loadedLevelName);
 		Assert.Equal(1.0f, Time.timeScale);
+		Assert.False(Logged("Error:"));
 	}
 
 	[Fact]

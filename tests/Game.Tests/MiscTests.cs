@@ -33,7 +33,7 @@ public class MiscTests : GameTest
 		AudioSource music = GlobalManager.Instance.GetComponent<AudioSource>();
 		Assert.True(music.isPlaying && music.loop);
 		Assert.Equal(0.25f, music.volume);
-		Run("send SplashScreen OnMusicButtonClick");
+		Run("send SplashScreen OnMusicButtonClick", "send SplashScreen OnSoundsButtonClick");
 		Assert.False(music.isPlaying);
 		GlobalManager.Instance.LoadLevel("World03-04");
 		Run("wait 7");
@@ -45,7 +45,8 @@ public class MiscTests : GameTest
 		Assert.True(storm.isPlaying);
 		Assert.Equal("Thunder2", storm.clip.name);
 
-		// Taking a light ball plays its clip on a speaker from the pool, which goes back when it ends.
+		// Taking a light ball plays its clip on a speaker from the pool, silent while the sound is off, which goes
+		// back when it ends.
 		TapWorld(GameObject.Find("LightBall1").transform.position);
 		WaitUntil(() => Shiny.Coins == 1, 2);
 		m_Player.Frames(1);
@@ -53,6 +54,7 @@ public class MiscTests : GameTest
 		Assert.True(speaker.IsPlaying());
 		Assert.Equal("LightBall", speaker.audio.clip.name);
 		Assert.Equal(0, speaker.audio.priority);
+		Assert.Equal(0.0f, speaker.audio.volume);
 		Run("wait 1.1");
 		Assert.False(speaker.gameObject.activeSelf);
 		Assert.Null(speaker.audio.clip);
