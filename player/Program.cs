@@ -13,11 +13,13 @@ public class Player
 	/// <summary>Where the scene files are: player/Scenes, copied beside the program.</summary>
 	public static string ScenesPath = Path.Combine(AppContext.BaseDirectory, "Scenes");
 
-	public bool Quit { get { return m_bQuit || Host.QuitRequested; } }
-	bool m_bQuit;
+	public bool Quit { get { return Host.QuitRequested; } }
+	/// <summary>A development build, as the editor runs: `load` and messages other than a tap are allowed.</summary>
+	readonly bool m_bDevelopment;
 
 	public Player(string _dataPath, bool _development)
 	{
+		m_bDevelopment = _development;
 		Directory.CreateDirectory(_dataPath);
 		Host.Reset(Path.GetFullPath(_dataPath), _development);
 		Host.SceneLoader = LoadScene;
@@ -48,9 +50,9 @@ public class Player
 
 	public void Wait(float _seconds) { Frames(Mathf.Max(1, Mathf.RoundToInt(_seconds / Host.FRAME_TIME))); }
 
-	static Touch MakeTouch(float _x, float _y, TouchPhase _phase)
+	static Touch MakeTouch(float _x, float _y, TouchPhase _phase, int _finger = 0)
 	{
-		return new Touch { fingerId = 0, position = new Vector2(_x, _y), phase = _phase, tapCount = 1 };
+		return new Touch { fingerId = _finger, position = new Vector2(_x, _y), phase = _phase, tapCount = 1 };
 	}
 
 	public void Tap(float _x, float _y)
@@ -58,6 +60,18 @@ public class Player
 		Input.SetTouches(MakeTouch(_x, _y, TouchPhase.Began));
 		Frames(1);
 		Input.SetTouches(MakeTouch(_x, _y, TouchPhase.Ended));
+		Frames(1);
+		Input.SetTouches();
+	}
+
+	/// <summary>Two fingers: the second begins in the frame the first ends, so that one frame holds two touches.</summary>
+	public void Tap(float _x1, float _y1, float _x2, float _y2)
+	{
+		Input.SetTouches(MakeTouch(_x1, _y1, TouchPhase.Began));
+		Frames(1);
+		Input.SetTouches(MakeTouch(_x1, _y1, TouchPhase.Ended), MakeTouch(_x2, _y2, TouchPhase.Began, 1));
+		Frames(1);
+		Input.SetTouches(MakeTouch(_x2, _y2, TouchPhase.Ended, 1));
 		Frames(1);
 		Input.SetTouches();
 	}
@@ -87,7 +101,10 @@ public class Player
 		switch (a[0])
 		{
 			case "wait": Wait(F(a[1])); break;
-			case "tap": Tap(F(a[1]), F(a[2])); break;
+			case "tap":
+				if (a.Length > 4) Tap(F(a[1]), F(a[2]), F(a[3]), F(a[4]));
+				else Tap(F(a[1]), F(a[2]));
+				break;
 			case "drag": Drag(F(a[1]), F(a[2]), F(a[3]), F(a[4])); break;
 			case "key":
 				KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), a[1], true);
@@ -110,6 +127,11 @@ public class Player
 				break;
 			case "axis": Input.SetAxis(a[1], F(a[2])); break;
 			case "send":
+				if (!m_bDevelopment && a[2] != "OnClick")
+				{
+					Debug.LogWarning("send: only OnClick, a tap, without --development; " + a[2] + " not sent");
+					break;
+				}
 				GameObject target = GameObject.Find(a[1]);
 				if (target == null) Debug.LogError("send: no object '" + a[1] + "'");
 				else target.SendMessage(a[2], a.Length > 3 ? string.Join(" ", a.Skip(3)) : null, SendMessageOptions.RequireReceiver);
@@ -120,11 +142,16 @@ public class Player
 				Frames(1);
 				break;
 			case "load":
+				if (!m_bDevelopment)
+				{
+					Debug.LogWarning("load: the editor's Play of a scene needs --development; " + rest + " not loaded");
+					break;
+				}
 				Application.LoadLevel(rest);
 				Frames(1);
 				break;
 			case "show": return Show(a.Length > 1 ? rest : null);
-			case "quit": m_bQuit = true; break;
+			case "quit": Host.Quit(); break;
 			default: Debug.LogError("unknown command: " + _line); break;
 		}
 		return null;
@@ -144,8 +171,22 @@ public class Player
 		if (go == null) return _object + ": not found (or inactive)";
 		Vector3 p = go.transform.position;
 		string screen = Camera.main != null ? " screen " + Camera.main.WorldToScreenPoint(p) : "";
-		string comps = string.Join(", ", go.GetComponents<Component>().Select(c => c.GetType().Name));
+		string comps = string.Join(", ", go.GetComponents<Component>().Select(c => c.GetType().Name + Shown(c)));
 		return _object + ": active " + go.activeInHierarchy + " position " + p + screen + " components " + comps;
+	}
+
+	/// <summary>What the screen shows of a component: text, sprite, texture, clips playing, sound.</summary>
+	static string Shown(Component _c)
+	{
+		if (_c is UILabel label) return " (\"" + label.text + "\")";
+		if (_c is UISprite sprite) return " (" + sprite.spriteName + ")";
+		if (_c is UITexture texture) return " (" + (texture.mainTexture != null ? texture.mainTexture.name : "none") + ")";
+		if (_c is Animation anim)
+			return " (playing " + string.Join(" ", anim.Cast<AnimationState>().Where(s => anim.IsPlaying(s.name)).Select(s => s.name)) + ")";
+		if (_c is AudioSource audio)
+			return " (" + (audio.clip != null ? audio.clip.name : "none") + (audio.isPlaying ? " playing" : " stopped") + " volume " + audio.volume
+				+ (audio.lastOneShot != null ? ", last one-shot " + audio.lastOneShot.name : "") + ")";
+		return "";
 	}
 
 	public static int Main(string[] _args)

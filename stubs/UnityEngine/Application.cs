@@ -56,7 +56,7 @@ namespace UnityEngine
 		public static void Quit()
 		{
 			Debug.Log("Application.Quit");
-			Host.QuitRequested = true;
+			Host.Quit();
 		}
 
 		public static void OpenURL(string _url) { Debug.Log("Application.OpenURL: " + _url); }

@@ -19,8 +19,16 @@ namespace UnityEngine
 
 		/// <summary>Builds the named scene's objects; registered by the host. Returns false when the scene has no file.</summary>
 		public static Func<string, bool> SceneLoader;
-		/// <summary>True once Application.Quit was called.</summary>
-		public static bool QuitRequested { get; internal set; }
+		/// <summary>True once Application.Quit or the host ended the run.</summary>
+		public static bool QuitRequested { get; private set; }
+
+		/// <summary>Ends the run: the live scripts get OnApplicationQuit first, as Unity sends it before the player quits.</summary>
+		public static void Quit()
+		{
+			if (QuitRequested) return;
+			QuitRequested = true;
+			Broadcast("OnApplicationQuit");
+		}
 
 		/// <summary>Starts a fresh engine: no objects, time at 0, the data folder and the development-build switch set.</summary>
 		public static void Reset(string _persistentDataPath, bool _development)

@@ -193,6 +193,7 @@ public class MiscTests : GameTest
 	[Fact]
 	public void MenuDebugPicksALevelThreeAPageShowsTheFrameRateAndTakesAScreenshot()
 	{
+		m_Player = new Player(m_DataPath, true);
 		BootToTitle();
 		Run("load MenuDebug", "wait 0.6");
 		Assert.Equal(new[] { "[JapaneseGarden-1]", "[JapaneseGarden-2]", "[JapaneseGarden-3]", "[<]", "[>]" }, GUI.Drawn);
@@ -344,6 +345,7 @@ public class MiscTests : GameTest
 	[Fact]
 	public void AppoxeeCallbacksLogWhatTheyReceiveAndItsInboxOpensNothingOutsideIOS()
 	{
+		m_Player = new Player(m_DataPath, true);
 		BootToTitle();
 		Run("send AppoxeeManager OnAppoxeeUpdateBadge 3", "send AppoxeeManager OnAppoxeeMsgBoxClosed x", "send AppoxeeManager OnAppoxeeMsgBoxRequestFocus x", "send AppoxeeButton OnClick");
 		Assert.True(Logged("UpdateBadge: 3") && Logged("MsgBoxClosed") && Logged("MsgBoxRequestedFocus") && Logged("Opening Appoxee"));

@@ -2,39 +2,40 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The title screen's buttons as NGUI delivers their taps (send SplashScreen On...ButtonClick), and the gamepad.</summary>
+/// <summary>The title screen's buttons as NGUI delivers their taps (send BUTTON OnClick), and the gamepad.</summary>
 public class SplashScreenTests : GameTest
 {
 	static SplashScreen Title { get { return (SplashScreen)Object.FindObjectOfType(typeof(SplashScreen)); } }
 	static GameObject Settings { get { return Title.m_UISettingsWindow; } }
 	const string QUESTION = "send QuestionWindowUIRoot(2D)(Clone)/Camera/Anchor/Panel/";
+	const string PANEL = "SettingsWindow/Panel/";
 
 	static string Sprite(string _path) { return Settings.transform.FindChild(_path).GetComponent<UISprite>().spriteName; }
 	static bool Active(string _name) { return GameObject.Find(_name) != null; }
 
-	void Press(params string[] _handlers)
+	void Press(params string[] _buttons)
 	{
-		foreach (string h in _handlers) Run("send SplashScreen On" + h + "ButtonClick");
+		foreach (string b in _buttons) Run("send " + b + " OnClick");
 	}
 
 	[Fact]
 	public void PlayLoadsTheIntroUntilLevelZeroIsDoneThenTheMainMenuAndCreditsTheCreditsVideo()
 	{
 		BootToTitle();
-		Press("Play");
+		Press("PlayButton");
 		Run("wait 0.5");
 		Assert.Equal("IntroVideo2DScene", Application.loadedLevelName);
 
 		GlobalManager.Instance.LoadLevel("SplashScreen");
 		Run("wait 0.5");
-		Press("Credits");
+		Press("OptionsButton", PANEL + "CreditsButton");
 		Run("wait 0.5");
 		Assert.Equal("CreditsVideo2DScene", Application.loadedLevelName);
 
 		GlobalManager.Instance.GetSavedData().GetLevelData(0).Completed = true;
 		GlobalManager.Instance.LoadLevel("SplashScreen");
 		Run("wait 0.5");
-		Press("Play");
+		Press("PlayButton");
 		Run("wait 0.5");
 		Assert.Equal("MainMenu", Application.loadedLevelName);
 	}
@@ -43,12 +44,12 @@ public class SplashScreenTests : GameTest
 	public void PlayAndMoreGamesDoNothingWhileAWindowIsOpenAndEscapeClosesTheSettingsElseQuits()
 	{
 		BootToTitle();
-		Press("Options", "Play", "MoreGames");
+		Press("OptionsButton", "PlayButton", "MoreGamesButton");
 		Run("wait 0.5", "key Escape");
 		Assert.False(Settings.activeSelf);
 		Assert.False(m_Player.Quit);
 
-		Press("Restore", "Play", "MoreGames");
+		Press("OptionsButton", PANEL + "RestoreButton", PANEL + "CloseButton", "PlayButton", "MoreGamesButton");
 		Run("wait 0.5");
 		Assert.Equal("SplashScreen", Application.loadedLevelName);
 		Assert.False(Logged("ChartBoost: showMoreApps"));
@@ -70,7 +71,7 @@ public class SplashScreenTests : GameTest
 		list.m_Volume = 0.5f;
 		SoundSource speaker = go.AddComponent<SoundSource>();
 
-		Press("Options", "Sounds", "Music");
+		Press("OptionsButton", PANEL + "SoundsButton", PANEL + "MusicButton");
 		Assert.True(Settings.activeSelf);
 		Assert.False(GlobalManager.Instance.IsSoundEnabled());
 		Assert.False(GlobalManager.Instance.IsMusicEnabled());
@@ -81,13 +82,13 @@ public class SplashScreenTests : GameTest
 		Assert.True(speaker.IsPlaying());
 		Assert.Equal(0.0f, go.GetComponent<AudioSource>().volume);
 
-		Press("Sounds", "Music");
+		Press(PANEL + "SoundsButton", PANEL + "MusicButton");
 		Run("wait 1.1");
 		speaker.PlaySound();
 		Assert.Equal(0.5f, go.GetComponent<AudioSource>().volume);
 		Assert.True(music.isPlaying);
 		Assert.Equal("MenuOptionSounds", Sprite("Panel/SoundsBG"));
-		Press("CloseSettingsWindow");
+		Press(PANEL + "CloseButton");
 		Assert.False(Settings.activeSelf);
 	}
 
@@ -97,13 +98,13 @@ public class SplashScreenTests : GameTest
 		PlayerPrefs.SetInt("GameLanguage", 4);
 		BootToTitle();
 		UILabel label = Settings.transform.FindChild("Panel/LanguageButton/Label").GetComponent<UILabel>();
-		Press("Options", "Language");
+		Press("OptionsButton", PANEL + "LanguageButton");
 		Assert.Equal("Japanese", Localization.instance.currentLanguage);
 		Assert.Equal(5, PlayerPrefs.GetInt("GameLanguage", -1));
 		Assert.Equal("日本語", label.text);
 		Assert.Same(GlobalManager.Instance.JapaneseFont, GlobalManager.Instance.MainFont.replacement);
 
-		Press("Language");
+		Press(PANEL + "LanguageButton");
 		Assert.Equal("English", Localization.instance.currentLanguage);
 		Assert.Equal(0, PlayerPrefs.GetInt("GameLanguage", -1));
 		Assert.Equal("English", label.text);
@@ -118,7 +119,7 @@ public class SplashScreenTests : GameTest
 		GlobalManager.Instance.GetSavedData().GetLevelData(0).Completed = true;
 		GlobalManager.Instance.SaveGame();
 
-		Press("Restore");
+		Press("OptionsButton", PANEL + "RestoreButton");
 		Run("wait 0.1");
 		UIYesNoQuestionWindow question = (UIYesNoQuestionWindow)Object.FindObjectOfType(typeof(UIYesNoQuestionWindow));
 		Assert.Equal("AreYouSure", question.TextKey);
@@ -128,7 +129,7 @@ public class SplashScreenTests : GameTest
 		Assert.False(GlobalManager.Instance.IsFirstTime());
 		Assert.Equal(1, File.ReadAllBytes(saveFile)[8]);
 
-		Press("Restore");
+		Press(PANEL + "RestoreButton");
 		Run(QUESTION + "YesButton OnClick");
 		Assert.Equal("LevelLoader", Application.loadedLevelName);
 		Run("wait 0.5");
@@ -141,13 +142,14 @@ public class SplashScreenTests : GameTest
 	public void LinkButtonsOpenTheirAddressesMoreGamesAsksChartBoostAndExitQuits()
 	{
 		BootToTitle();
-		Press("Facebook", "TwitterStage", "TwitterSelrania", "MoreGames");
+		Press("FacebookButton", "TwitterStageButton", "TwitterSelraniaButton", "MoreGamesButton");
 		Assert.True(Logged("Application.OpenURL: https://social.example/gamepage"));
 		Assert.True(Logged("Application.OpenURL: https://microblog.example/studio"));
 		Assert.True(Logged("Application.OpenURL: https://microblog.example/publisher"));
 		Assert.True(Logged("ChartBoost: showMoreApps"));
-		Press("ExitGame");
+		Press("ExitButton");
 		Assert.True(m_Player.Quit);
+		Assert.True(Logged("Flurry: onEndSession"));
 	}
 
 	[Fact]
@@ -184,8 +186,10 @@ public class SplashScreenTests : GameTest
 	[Fact]
 	public void RestoreAndBuyFullVersionReachGlobalManagerAndBuyNothing()
 	{
+		// Their buttons are hidden in this edition and on Google Play: a development run sends their handlers.
+		m_Player = new Player(m_DataPath, true);
 		BootToTitle();
-		Press("RestorePurchases", "BuyFullVersion");
+		Run("send SplashScreen OnRestorePurchasesButtonClick", "send SplashScreen OnBuyFullVersionButtonClick");
 		// The full build has only the unlock-all product (gaps 4.C-4): the buy press throws before the store, as Unity logs it.
 		Assert.True(Logged("IndexOutOfRangeException"));
 		Assert.False(Logged("GoogleIAB: purchaseProduct"));

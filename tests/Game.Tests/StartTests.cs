@@ -70,6 +70,20 @@ public class StartTests : GameTest
 	}
 
 	[Fact]
+	public void AReleaseRunRefusesLoadAndMessagesOtherThanATapAndQuitEndsTheFlurrySession()
+	{
+		BootToTitle();
+		Run("load World03-04", "send GlobalManager LoadLevel World02-01", "wait 0.5");
+		Assert.Equal("SplashScreen", Application.loadedLevelName);
+		Assert.False(GlobalManager.Instance.IsLoading());
+		Assert.True(Logged("World03-04 not loaded") && Logged("LoadLevel not sent"));
+
+		Run("quit");
+		Assert.True(m_Player.Quit);
+		Assert.True(Logged("Flurry: onEndSession"));
+	}
+
+	[Fact]
 	public void ObbCheckWithTheFilePresentGoesStraightToTheTitle()
 	{
 		BootToTitle();

@@ -12,7 +12,7 @@ public class VideoTests : GameTest
 	{
 		PlayerPrefs.SetInt("GameLanguage", 2);
 		BootToTitle();
-		Run("send SplashScreen OnPlayButtonClick", "wait 0.5");
+		Run("send PlayButton OnClick", "wait 0.5");
 		Assert.Equal("IntroVideo2DScene", Application.loadedLevelName);
 		Assert.Equal("La nuit tombe sur le jardin et les petites lumières s'éteignent.", Text);
 		Assert.Equal("IntroPicture0", GameObject.Find("Video2DUIRoot(2D)/Camera/Anchor-Image/Panel/Texture").GetComponent<UITexture>().material.name);
@@ -35,6 +35,7 @@ public class VideoTests : GameTest
 	[Fact]
 	public void SkipButtonEscapeAndGamepadEndAVideoAtOnce()
 	{
+		m_Player = new Player(m_DataPath, true);
 		BootToTitle();
 		Run("load World010203FinalVideo2DScene", "gamepad pro", "button Button7", "wait 0.5");
 		Assert.Equal("CreditsVideo2DScene", Application.loadedLevelName);
@@ -43,12 +44,12 @@ public class VideoTests : GameTest
 		Assert.Equal("SplashScreen", Application.loadedLevelName);
 
 		// The credits' second picture is plain text (DoNotTranslate); its time ends the video too.
-		Run("send SplashScreen OnCreditsButtonClick", "wait 0.5", "button Button0");
+		Run("send OptionsButton OnClick", "send SettingsWindow/Panel/CreditsButton OnClick", "wait 0.5", "button Button0");
 		Assert.Equal("Design - Art - Code - Music", Text);
 		Run("wait 4.5");
 		Assert.Equal("SplashScreen", Application.loadedLevelName);
 
-		Run("send SplashScreen OnPlayButtonClick", "wait 0.5", "send Video2DUIRoot(2D)/Camera/Anchor-SkipButton/Button OnClick", "wait 0.5");
+		Run("send PlayButton OnClick", "wait 0.5", "send Video2DUIRoot(2D)/Camera/Anchor-SkipButton/Button OnClick", "wait 0.5");
 		Assert.Equal("MainMenu", Application.loadedLevelName);
 	}
 }
