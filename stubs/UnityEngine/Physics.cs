@@ -1,5 +1,5 @@
-// Stand-in for Unity's physics: colliders as boxes by their world bounds, layers by name, raycasts, and
-// OnCollisionEnter when two colliders start to overlap. A Rigidbody moves by the forces added to it; there is no gravity.
+// Stand-in for Unity's physics: colliders as boxes by their world bounds, layers by name, raycasts (which, as Unity's,
+// don't see a collider that holds the ray's origin), and OnCollisionEnter when two colliders start to overlap. A Rigidbody moves by the forces added to it; there is no gravity.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -109,7 +109,7 @@ namespace UnityEngine
 			{
 				Bounds b = c.bounds;
 				float d;
-				if (!b.IntersectRay(_ray, out d) || d > _distance) continue;
+				if (b.Contains(_ray.origin) || !b.IntersectRay(_ray, out d) || d > _distance) continue;
 				Vector3 p = _ray.GetPoint(d);
 				hits.Add(new RaycastHit { collider = c, point = p, distance = d, normal = Normal(b, p, _ray.direction) });
 			}

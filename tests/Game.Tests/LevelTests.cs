@@ -131,15 +131,20 @@ public class LevelTests : GameTest
 	}
 
 	[Fact]
-	public void LosingAPupBelowTheObjectiveFailsAndRestartsTheLevel()
+	public void APupLedIntoTheSlugsViewIsLostBelowTheObjectiveAndTheLevelFailsAndRestarts()
 	{
-		StartLevel("JapaneseGarden-1");
-		GameObject.Find("Pup1").GetComponent<Pup>().Hit();
-		Run("wait 0.5");
+		StartLevel("JapaneseGarden-8");
+		TapWorld(Shiny.Position);
+		m_Player.Wait(0.5f);
+		TapObject("Pup1");
+		m_Player.Wait(2.0f);
+		TapWorld(new Vector3(100, 0, -17));
+		Run("wait 4");
 		Assert.Equal(1, World.Instance.GetLostPups());
 		Run("wait 8");
-		Assert.Equal("JapaneseGarden-1", Application.loadedLevelName);
+		Assert.Equal("JapaneseGarden-8", Application.loadedLevelName);
 		Assert.Equal(0, World.Instance.GetLostPups());
+		Assert.False(Logged("Error:"));
 	}
 
 	[Fact]

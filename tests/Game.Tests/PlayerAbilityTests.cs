@@ -77,6 +77,8 @@ public class PlayerAbilityTests : GameTest
 	{
 		StartLevel("JapaneseGarden-2");
 		Transform wall = GameObject.Find("Wall").transform;
+		// As a post, the wall's box (its turned bounds) stays clear of the landing ray's start behind it at every yaw.
+		wall.localScale = new Vector3(4, 6, 4);
 		// The wall's yaw, and the landing type for the side its face turns to.
 		var cases = new[] {
 			(180.0f, ELandingType.LANDING_TOP), (150.0f, ELandingType.LANDING_TOP_LEFT), (90.0f, ELandingType.LANDING_LEFT),
@@ -244,7 +246,7 @@ public class PlayerAbilityTests : GameTest
 	}
 
 	[Fact]
-	public void InAnInvisibleZoneAtNightOnlyALitPlayerIsSeen()
+	public void InAnInvisibleZoneAtNightOnlyALitPlayerIsSeenAndFliesOffPastTheSlugLyingOverIt()
 	{
 		StartLevel("JapaneseGarden-4");
 		TapWorld(new Vector3(60, 0, 2));
@@ -256,6 +258,12 @@ public class PlayerAbilityTests : GameTest
 		Assert.False(Shiny.IsInvisible());
 		Run("wait 3.5");
 		Assert.Equal(2, Shiny.Lives);
+
+		// The slug's box covers the player after its attack; the player's moves don't see it from inside.
+		Assert.True(GameObject.Find("Slug_DynamicCollider").collider.bounds.Contains(Shiny.Position));
+		TapWorld(new Vector3(100, 0, 0));
+		Run("wait 3");
+		Assert.True(Shiny.Position.x > 95.0f);
 	}
 
 	[Fact]
