@@ -1,5 +1,6 @@
 // Stand-in for Unity's physics: colliders as boxes by their world bounds, layers by name, raycasts (which, as Unity's,
-// don't see a collider that holds the ray's origin), and OnCollisionEnter when two colliders start to overlap. A Rigidbody moves by the forces added to it; there is no gravity.
+// don't see a collider that holds the ray's origin), and OnCollisionEnter when two colliders start to overlap. A
+// Rigidbody moves by the forces added to it; there is no gravity.
 using System.Collections.Generic;
 using System.Linq;
 

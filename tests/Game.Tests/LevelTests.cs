@@ -119,15 +119,11 @@ public class LevelTests : GameTest
 	}
 
 	[Fact]
-	public void GodModeIgnoresHitsUntilATwoFingerTapSwitchesItOff()
+	public void GodModeIgnoresHits()
 	{
 		StartLevel("JapaneseGarden-1", true);
 		Shiny.Hit(World.Instance.gameObject, true, false);
 		Assert.Equal(3, Shiny.Lives);
-		Run("tap 600 300 700 300");
-		Assert.False(World.Instance.IsGodMode());
-		Shiny.Hit(World.Instance.gameObject, true, false);
-		Assert.Equal(2, Shiny.Lives);
 	}
 
 	[Fact]

@@ -212,14 +212,11 @@ public class MiscTests : GameTest
 	}
 
 	[Fact]
-	public void ATwoFingerTouchTogglesGodModeInADevelopmentBuild()
+	public void ATwoFingerTapTogglesGodModeOnceInADevelopmentBuild()
 	{
 		StartLevel("JapaneseGarden-1", true);
 		Assert.True(World.Instance.IsGodMode());
-		Input.SetTouches(new Touch { fingerId = 0, position = new Vector2(300, 300) }, new Touch { fingerId = 1, position = new Vector2(400, 300) });
-		m_Player.Frames(1);
-		Input.SetTouches();
-		m_Player.Frames(1);
+		Run("tap 600 300 700 300");
 		Assert.False(World.Instance.IsGodMode());
 		Assert.False(GameObject.Find("InGameUIRoot(2D)(Clone)/Camera/Anchor-Debug/Panel/Label").GetComponent<UILabel>().enabled);
 		Shiny.Hit(World.Instance.gameObject, true, false);
