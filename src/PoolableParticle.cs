@@ -12,11 +12,10 @@ public class PoolableParticle : PoolableObject {
 	void Update () {
 		if( m_bDeactivating )
 		{
-			// A system that is gone, no longer alive or no longer playing counts as finished, so
-			// deactivation completes on the first frame any of these holds.
+			// A system that is gone or no longer alive counts as finished, so deactivation waits
+			// until the last particle has faded out.
 			if( m_ParticleSystem == null || 
-			  ( m_ParticleSystem != null && !m_ParticleSystem.IsAlive() ) ||
-			  ( m_ParticleSystem != null && !m_ParticleSystem.isPlaying ) )
+			  ( m_ParticleSystem != null && !m_ParticleSystem.IsAlive() ) )
 			{
 				m_bDeactivating = false;
 				// Deactivation finishes before release, so a pending release always sees the
@@ -32,10 +31,10 @@ public class PoolableParticle : PoolableObject {
 			}
 		}
 		
-		if( m_ParticleSystem != null )
+		else if( m_ParticleSystem != null )
 		{
 			// Non-looping systems hand themselves back to the pool once their last particle dies,
-			// even if nobody called Release.
+			// even if nobody called Release; one already deactivating is handed back above.
 			if( !m_ParticleSystem.loop && !m_ParticleSystem.IsAlive() )
 			{
 				m_bDeactivating = false;
@@ -66,6 +65,7 @@ public class PoolableParticle : PoolableObject {
 	public override void Activate()
 	{
 		base.Activate();
+		m_bDeactivating = false;
 		
 		if( m_ParticleSystem != null )
 		{

@@ -15,6 +15,7 @@ public class PoolableSound : PoolableObject {
 	// Variables editor ////////////////
 	public float m_SoundDelay = 0.0f;
 	// Variables ///////////////////////
+	private float m_fSoundDelay = 0.0f;
 	private AudioSource m_AudioSource = null;
 	private bool m_bOk = false;
 	private float m_fVolume = 1.0f;
@@ -25,6 +26,10 @@ public class PoolableSound : PoolableObject {
 	private AudioClip m_CurrentClip = null;
 	
 	/////////////////////////////////////
+
+	void Awake () {
+		m_fSoundDelay = m_SoundDelay;
+	}
 
 	// Use this for initialization
 	void Start () {	
@@ -79,8 +84,8 @@ public class PoolableSound : PoolableObject {
 	}
 	
 	public override void Release() {
-		// The source and the cached settings are both reset so the next user of this pooled object
-		// starts from defaults.
+		// The source, the cached settings and the delay are all reset so the next user of this pooled
+		// object starts from defaults.
 		if( m_AudioSource != null ) {
 			m_AudioSource.Stop();
 			m_AudioSource.clip = null;
@@ -95,6 +100,7 @@ public class PoolableSound : PoolableObject {
 		m_fMinDistance = DEFAULT_AUDIO_MIN_DISTANCE;
 		m_fMaxDistance = DEFAULT_AUDIO_MAX_DISTANCE;
 		m_bPlaying = false;
+		m_SoundDelay = m_fSoundDelay;
 		base.Release();
 		
 	}

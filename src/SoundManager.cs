@@ -82,6 +82,7 @@ public class SoundManager : MonoBehaviour
         if (instance != null)
         {
             instance = null;
+            Destroy(m_AudioListenerGO);
             Destroy(this);
         }
     }
@@ -103,7 +104,7 @@ public class SoundManager : MonoBehaviour
         }        
 
         // default SoundEmitter components
-        if (gameObject.GetComponent<AudioSource>() == null)
+        if (m_vAudioSource.Count == 0)
         {
             for (int i = 0; i < DEFAULT_AUDIOSOURCES; ++i)
             {

@@ -101,9 +101,8 @@ public class SoundSource : MonoBehaviour
             m_SoundLists.Add(list);
         }
 
-        // Sized by m_Channels, not the pool size, so extra pre-existing sources beyond the count
-        // index past this array in SetSoundInChannel.
-        m_vPlayingClips = new string[m_Channels];
+        // Sized by the pool, which holds every pre-existing source even beyond m_Channels.
+        m_vPlayingClips = new string[m_vAudioSource.Count];
 
 		// Play Sounds on awake from the specified list
 		if (m_PlayOnAwakeList != null && m_PlayOnAwakeList.Count > 0)

@@ -110,7 +110,8 @@ namespace UnityEngine
 				Messages.Invoke(_c, "Awake", null, false);
 			}
 			Behaviour b = _c as Behaviour;
-			if (b == null || !b.m_Enabled || b.m_EnabledCalled || _c.m_Destroyed || !_c.m_GameObject.activeInHierarchy) return;
+			if (b == null) { if (_c.m_GameObject.activeInHierarchy) _c.OnEngineEnable(); return; }
+			if (!b.m_Enabled || b.m_EnabledCalled || _c.m_Destroyed || !_c.m_GameObject.activeInHierarchy) return;
 			b.m_EnabledCalled = true;
 			_c.OnEngineEnable();
 			Messages.Invoke(_c, "OnEnable", null, false);

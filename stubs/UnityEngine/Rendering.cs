@@ -65,7 +65,6 @@ namespace UnityEngine
 		public bool isPlaying { get; private set; }
 		public float time { get; private set; }
 		float m_AliveLeft;
-		bool m_Woken;
 
 		public void Play() { Play(true); }
 		public void Play(bool _withChildren)
@@ -77,8 +76,7 @@ namespace UnityEngine
 		public void Stop() { Stop(true); }
 		public void Stop(bool _withChildren)
 		{
-			m_Woken = true;
-			if (isPlaying) m_AliveLeft = startLifetime;
+			if (isPlaying) m_AliveLeft = Mathf.Min(startLifetime, time);
 			isPlaying = false;
 			if (_withChildren) foreach (ParticleSystem c in Children()) c.Stop(false);
 		}
@@ -96,9 +94,10 @@ namespace UnityEngine
 
 		ParticleSystem[] Children() { return GetComponentsInChildren<ParticleSystem>(true).Where(c => c != this).ToArray(); }
 
+		internal override void OnEngineEnable() { if (playOnAwake) Play(false); }
+
 		internal override void EngineUpdate()
 		{
-			if (!m_Woken) { m_Woken = true; if (playOnAwake) Play(false); }
 			if (m_AliveLeft > 0.0f) m_AliveLeft -= Time.deltaTime;
 			if (!isPlaying) return;
 			time += Time.deltaTime;

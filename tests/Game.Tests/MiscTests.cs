@@ -84,6 +84,29 @@ public class MiscTests : GameTest
 		Assert.True(Logged("Sound not found: Rain"));
 	}
 
+	[Fact]
+	public void EveryAudioSourceOfAnObjectIsAChannelAndAManagerWithASourceOfItsOwnStillHasItsChannels()
+	{
+		BootToTitle();
+		// Two sources under a one-channel SoundSource: with the first busy, the second plays.
+		GameObject bells = new GameObject("Bells");
+		bells.AddComponent<AudioSource>();
+		bells.AddComponent<AudioSource>();
+		SoundSource source = bells.AddComponent<SoundSource>();
+		bells.AddComponent<SoundList>().m_SoundClips = new[] { (AudioClip)Resources.Load("Sounds/Bell", typeof(AudioClip)) };
+		GameObject manager = new GameObject("SoundManager");
+		manager.AddComponent<AudioSource>();
+		manager.AddComponent<SoundManager>();
+		m_Player.Frames(1);
+		source.PlaySound("Bell");
+		source.PlaySound("Bell");
+		Assert.True(bells.GetComponents<AudioSource>().All(a => a.isPlaying) && source.IsPlaying("Bell"));
+
+		Assert.True(SoundManager.Instance.PlaySound("Sounds/Bell", 0, 1.0f));
+		Assert.Contains(manager.GetComponents<AudioSource>(), a => a.isPlaying);
+		Assert.False(Logged("Exception"));
+	}
+
 	// ---- Pool -----------------------------------------------------------------------------------------------
 
 	[Fact]
@@ -108,6 +131,42 @@ public class MiscTests : GameTest
 		Assert.False(Logged("pool was empty"));
 		PoolManager.Instance.InstantiateObject(kind, Vector3.zero, Quaternion.identity, true);
 		Assert.True(Logged("pool was empty") && Logged("Object name is: Bubble"));
+	}
+
+	[Fact]
+	public void APooledParticleGoesBackOnceAfterFadingAndAPooledSoundKeepsItsDelay()
+	{
+		StartLevel("World03-04", true);
+		// A non-looping particle released while it plays fades out, then goes back to the pool once.
+		Object exclamation = Resources.Load("ExclamationParticle");
+		PoolableParticle particle = (PoolableParticle)PoolManager.Instance.InstantiateObject(exclamation, Vector3.zero, Quaternion.identity, true);
+		Run("wait 0.6");
+		particle.Release();
+		Run("wait 0.2");
+		Assert.True(particle.gameObject.activeSelf);
+		Run("wait 1");
+		Assert.False(particle.gameObject.activeSelf);
+		Assert.Same(particle, PoolManager.Instance.InstantiateObject(exclamation, Vector3.zero, Quaternion.identity, true));
+		Assert.NotSame(particle, PoolManager.Instance.InstantiateObject(exclamation, Vector3.zero, Quaternion.identity, true));
+
+		// A speaker with a delay waits it out each time it is handed out.
+		GameObject template = new GameObject("DelayedSpeaker");
+		template.AddComponent<AudioSource>().playOnAwake = false;
+		PoolableSound delayed = template.AddComponent<PoolableSound>();
+		delayed.m_GUID = "DelayedSpeaker";
+		delayed.m_SoundDelay = 0.5f;
+		template.active = false;
+		for (int i = 0; i < 2; i++)
+		{
+			PoolableSound sound = (PoolableSound)PoolManager.Instance.InstantiateObject((IPoolable)delayed, Vector3.zero, Quaternion.identity, true);
+			sound.SetAudio((AudioClip)Resources.Load("Sounds/Bell", typeof(AudioClip)));
+			Run("wait 0.3");
+			Assert.False(sound.IsPlaying());
+			Run("wait 0.4");
+			Assert.True(sound.IsPlaying());
+			Run("wait 1.2");
+			Assert.False(sound.gameObject.activeSelf);
+		}
 	}
 
 	[Fact]
