@@ -14,7 +14,7 @@ public class ShowFPS : MonoBehaviour
 	int frames     = 0;  // Frames drawn over the interval
 	float timeleft = 0f; // Left time for current interval
 		
-	void Start()
+	void OnEnable()
 	{	
 		if (m_GUIText == null)
 		{

@@ -89,9 +89,10 @@ public class UIFillLabelWithNumber : MonoBehaviour {
 		m_fTimer			= 0;
 		m_iNumber 			= _iNumber;
 		// Animated fills restart from zero every time, even when the label already shows part of
-		// the count.
+		// the count; the label shows the start value at once.
 		m_iCurrentNumber 	= (_bAnimated) ? 0 : _iNumber;
 		m_bAnimated 		= _bAnimated;
+		m_Label.text		= m_iCurrentNumber.ToString();
 
 		m_Label.MarkAsChanged();
 	}

@@ -271,6 +271,20 @@ public class MiscTests : GameTest
 	}
 
 	[Fact]
+	public void TheFrameRateHidesWhileItsComponentIsDisabledAndShowsAgainOnceEnabled()
+	{
+		m_Player = new Player(m_DataPath, true);
+		BootToTitle();
+		Run("load MenuDebug", "wait 0.6");
+		ShowFPS fps = GameObject.Find("MenuDebug").GetComponent<ShowFPS>();
+		fps.enabled = false;
+		Assert.Null(GameObject.Find("FPS"));
+		fps.enabled = true;
+		Run("wait 0.6");
+		Assert.Equal("30.00 FPS", GameObject.Find("FPS").guiText.text);
+	}
+
+	[Fact]
 	public void ATwoFingerTapTogglesGodModeOnceInADevelopmentBuild()
 	{
 		StartLevel("JapaneseGarden-1", true);
@@ -357,6 +371,23 @@ public class MiscTests : GameTest
 		Run("wait 1");
 		Assert.True(Find("Anchor-Objective").activeSelf);
 		Assert.Equal("2", Find("Anchor-Objective").GetComponentInChildren<UILabel>().text);
+	}
+
+	[Fact]
+	public void AnAnimatedFillToZeroShowsZeroOverTheNumberShownBefore()
+	{
+		BootToTitle();
+		GameObject count = new GameObject("Count");
+		UILabel label = count.AddComponent<UILabel>();
+		UIFillLabelWithNumber fill = count.AddComponent<UIFillLabelWithNumber>();
+		Run("wait 0.1");
+		fill.Fill(3, true);
+		Run("wait 1");
+		Assert.Equal("3", label.text);
+		fill.Fill(0, true);
+		Run("wait 0.1");
+		Assert.True(fill.IsFilled());
+		Assert.Equal("0", label.text);
 	}
 
 	static Vector3 Flat(Vector3 _v) { return new Vector3(_v.x, _v.y, 0); }
