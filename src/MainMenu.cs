@@ -730,9 +730,9 @@ public class MainMenu : MonoBehaviour , IInputEventListener
                else if (m_iGamepadWorld == 2)
                   SelectWorld3();
                
-               // Set even when the chosen world was refused with the buy screen, so the stick then
-               // moves among level slots.
-               m_bGamepadChoosingLevel = true;
+               // Set only once a world is open; a world refused with the buy screen keeps the
+               // stick on the worlds.
+               m_bGamepadChoosingLevel = (m_iCurrentWorld >= 0);
             }
             
             return true;
