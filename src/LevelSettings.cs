@@ -58,9 +58,8 @@ public class LevelSettings : MonoBehaviour
 
     public int GetLevelTimeObjectiveSeconds()
     {
-        // Rounds rather than truncates, so 59.6 seconds gives 60 and the label shows 60 instead of
-        // rolling the minute; 125 gives 5.
-        return Convert.ToInt32(m_LevelTimeObjective % 60);
+        // Floors, as the minutes do, so 59.6 seconds gives 59; 125 gives 5.
+        return Convert.ToInt32(Mathf.Floor(m_LevelTimeObjective % 60));
     }
 
     public int GetLevelTimeObjectiveMinutes()

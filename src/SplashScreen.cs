@@ -212,7 +212,7 @@ public class SplashScreen : MonoBehaviour, IInputEventListener
     //! Shiny touch input event.
     private void OnShinyClick()
     {
-        if(m_Shiny != null && m_ShinyAnimations.Count > 0)
+        if(m_Shiny != null && m_ShinyAnimations.Count > 1)
         {
             // Play a random animation.
             int iIndex = Random.Range(1, m_ShinyAnimations.Count);

@@ -235,7 +235,7 @@ public class TutorialsManager  : MonoBehaviour
             case ETutorialType.TUTORIAL_SPEEDUP:
             case ETutorialType.TUTORIAL_MOVEOBJECTS:
             {
-                if (_eTutorial == ETutorialType.TUTORIAL_MOVEMENT && m_CurrentTutorial != ETutorialType.UNKNOWN)
+                if (m_CurrentTutorial != ETutorialType.UNKNOWN)
                 {
                     return false;
                 }

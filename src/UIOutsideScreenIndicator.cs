@@ -49,9 +49,7 @@ public class UIOutsideScreenIndicator : MonoBehaviour {
 		if (pos.x < 0f || pos.x > width || pos.y < 0f || pos.y > height)
 		{
 			float borderX	= Mathf.Clamp(pos.x, m_fInitialScale, width-m_fInitialScale);
-			// Unlike x, the upper y bound has no margin, so the marker can sit flush with the top
-			// edge.
-			float borderY	= Mathf.Clamp(pos.y, m_fInitialScale, height);
+			float borderY	= Mathf.Clamp(pos.y, m_fInitialScale, height-m_fInitialScale);
 			transform.localScale = new Vector3(m_fInitialScale, m_fInitialScale, 1);
 			transform.localPosition = new Vector3(borderX, borderY, 0);
 			

@@ -134,7 +134,7 @@ public class UIPupIcons : MonoBehaviour
 			{
 				// The warning starts once losing one more pup would make the goal impossible; it
 				// is never switched back if the count changes.
-				if (World.Instance.GetMinimumPupsToRescue() == (iNumberOfPups - World.Instance.GetLostPups()))
+				if (World.Instance.GetMinimumPupsToRescue() >= (iNumberOfPups - World.Instance.GetLostPups()))
 				{
 					// Alternates the two sprites every 15 frames, about four flashes a second at
 					// 60 fps.

@@ -6,8 +6,8 @@ public class UITiledInfiniteScroll : MonoBehaviour {
 	public Vector3 	m_Speed;
 	public bool		m_Vertical;
 	
-	private Vector2 	m_vSize;
-	private Vector2		m_vOffset;
+	private Vector3 	m_vSize;
+	private Vector3		m_vOffset;
 	
 	//--------------------------------------------------------------------------------------------------------
 	// Use this for initialization
@@ -15,8 +15,8 @@ public class UITiledInfiniteScroll : MonoBehaviour {
 	{
 		// Initial scale and position are the reference for one tile; keep them as the reset
 		// values.
-		m_vSize 	= new Vector2(transform.localScale.x, transform.localScale.y);
-		m_vOffset 	= new Vector2(transform.localPosition.x, transform.localPosition.y);
+		m_vSize 	= transform.localScale;
+		m_vOffset 	= transform.localPosition;
 	}
 	
 	//--------------------------------------------------------------------------------------------------------

@@ -53,7 +53,7 @@ public class Video2DManager : MonoBehaviour, IInputEventListener {
 	// Update is called once per frame
 	void Update () 
 	{
-		if(Input.GetKey(KeyCode.Escape))
+		if(Input.GetKeyDown(KeyCode.Escape))
 		{
 			GoToVideoEnd();
 		}
