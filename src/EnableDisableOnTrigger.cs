@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Collections.Generic;
 
 
 /// <summary>
@@ -24,6 +25,8 @@ public class EnableDisableOnTrigger : MonoBehaviour
     public bool m_ParentOnly = false;                   // Only effect the parent, not all children
     public bool m_ClearParticles = false;               // If true, will clear particles when disabling
 
+    private Dictionary<ParticleSystem, float> m_StartLifetimes = new Dictionary<ParticleSystem, float>(); // Start lifetimes zeroed on stop, given back on play
+
     /// <summary>
     /// Do the action on trigger enter.
     /// </summary>
@@ -41,6 +44,8 @@ public class EnableDisableOnTrigger : MonoBehaviour
                     ParticleSystem[] _Particles = m_EnableObjects[i].GetComponentsInChildren<ParticleSystem>();
                     for (int k = 0; k < _Particles.Length; ++k)
                     {
+                        if (m_StartLifetimes.ContainsKey(_Particles[k]))
+                            _Particles[k].startLifetime = m_StartLifetimes[_Particles[k]];
                         _Particles[k].Play(true);
                     }
                 }
@@ -75,6 +80,8 @@ public class EnableDisableOnTrigger : MonoBehaviour
                         _Particles[k].Stop(true);
                         // A zero start lifetime makes any particle still emitted die at once, so
                         // the effect fades without waiting for old particles.
+                        if (_Particles[k].startLifetime > 0.0f)
+                            m_StartLifetimes[_Particles[k]] = _Particles[k].startLifetime;
                         _Particles[k].startLifetime = 0.0f;
                     }
                 }
@@ -124,6 +131,8 @@ public class EnableDisableOnTrigger : MonoBehaviour
                                 _Particles[k].Clear(true);
                             }
                             _Particles[k].Stop(true);
+                            if (_Particles[k].startLifetime > 0.0f)
+                                m_StartLifetimes[_Particles[k]] = _Particles[k].startLifetime;
                             _Particles[k].startLifetime = 0.0f;
                         }
                     }
@@ -165,6 +174,8 @@ public class EnableDisableOnTrigger : MonoBehaviour
                         }
                         else
                         {
+                            if (m_StartLifetimes.ContainsKey(_Particles[k]))
+                                _Particles[k].startLifetime = m_StartLifetimes[_Particles[k]];
                             _Particles[k].Play(true);
                         }
                     }

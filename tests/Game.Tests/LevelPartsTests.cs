@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -138,6 +139,21 @@ public class LevelPartsTests : GameTest
 	}
 
 	[Fact]
+	public void AParticleGateStopsTheFogAndPlaysItWithItsLifetimeOnExit()
+	{
+		StartLevel("World02-07");
+		GameObject.Find("GateTrigger").GetComponent<EnableDisableOnTrigger>().m_ObjectsAreParticles = true;
+		ParticleSystem fog = GameObject.Find("Fog").GetComponent<ParticleSystem>();
+		TapWorld(new Vector3(45, 0, 0));
+		Run("wait 1.5");
+		Assert.False(fog.isPlaying);
+		TapWorld(new Vector3(80, 0, 0));
+		Run("wait 2");
+		Assert.True(fog.isPlaying);
+		Assert.Equal(1.0f, fog.startLifetime);
+	}
+
+	[Fact]
 	public void AirFlowsThornsWebsAndStemsDoTheirWork()
 	{
 		StartLevel("World02-08");
@@ -167,5 +183,19 @@ public class LevelPartsTests : GameTest
 		Assert.True(GameObject.Find("Stem").animation.IsPlaying("idle"));
 		Assert.Equal(new Vector3(10, 6, 20), GameObject.Find("Stem_DynamicCollider").GetComponent<BoxCollider>().size);
 		Assert.Equal(2.0f, GameObject.Find("Stem/Pollen").GetComponent<ParticleSystem>().startLifetime);
+	}
+
+	[Fact]
+	public void AWebGivenItsEndsBeforeItsStartKeepsFollowingThem()
+	{
+		StartLevel("World02-08");
+		GameObject end = new GameObject("WebEnd");
+		Spiderweb web = new GameObject("CodeWeb").AddComponent<Spiderweb>();
+		web.Create(GameObject.Find("WebAnchor"), end);
+		Run("wait 0.1");
+		end.transform.position = new Vector3(30, 0, 30);
+		Run("wait 0.1");
+		FieldInfo points = typeof(LineRenderer).GetField("m_Positions", BindingFlags.NonPublic | BindingFlags.Instance);
+		Assert.Equal(new Vector3(30, 0, 30), ((Vector3[])points.GetValue(web.GetComponent<LineRenderer>()))[1]);
 	}
 }
