@@ -38,9 +38,9 @@ public class Spiderweb : MonoBehaviour
 	{
 		if(m_Start != null && m_End != null)
 		{
-			// Each call adds another LineRenderer, so calling Create a second time on the same
-			// object runs into the existing one.
-			m_LineRenderer = gameObject.AddComponent<LineRenderer>();
+			// A second call on the same object keeps the LineRenderer the first one added.
+			if(m_LineRenderer == null)
+				m_LineRenderer = gameObject.AddComponent<LineRenderer>();
 			
 			// Without a material, the renderer is added but never set up, and Update still moves
 			// its two points.

@@ -93,6 +93,8 @@ namespace UnityEngine
 		{
 			foreach (RequireComponent req in _type.GetCustomAttributes(typeof(RequireComponent), true))
 				if (req.m_Type0 != null && GetComponent(req.m_Type0) == null) AddComponent(req.m_Type0);
+			// As Unity: one renderer to a GameObject; a second is refused and null returned.
+			if (typeof(Renderer).IsAssignableFrom(_type) && GetComponent(typeof(Renderer)) != null) { Debug.LogWarning("Can't add component '" + _type.Name + "' to " + name + " because such a component is already added to the game object!"); return null; }
 			Component c = AddComponentInternal(_type);
 			if (!m_Loading) Host.AwakeComponent(c);
 			return c;
