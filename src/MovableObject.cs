@@ -107,9 +107,10 @@ public class MovableObject : MonoBehaviour
 
 		DebugTools.LogInfo("Collided with: " + _colliderGO.name);
 
-		// This assumes a SoundSource is present; OnCollisionEnter checks for it but this path does
-		// not.
-		m_SoundSource.PlaySoundFromList("Hit");
+		if(m_SoundSource != null)
+		{
+			m_SoundSource.PlaySoundFromList("Hit");
+		}
 
 		if(_colliderGO.tag.CompareTo("Player") == 0)
 		{

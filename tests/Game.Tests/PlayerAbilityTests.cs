@@ -117,6 +117,20 @@ public class PlayerAbilityTests : GameTest
 	}
 
 	[Fact]
+	public void ABoxWithoutASoundSourceIsStillPushed()
+	{
+		StartLevel("JapaneseGarden-2");
+		GameObject box = new GameObject("SilentBox");
+		box.transform.position = Shiny.Position + new Vector3(10, 0, 0);
+		box.AddComponent<BoxCollider>();
+		box.AddComponent<Rigidbody>();
+		box.AddComponent<MovableObject>();
+		Run("wait 0.1");
+		box.SendMessage("OnDynamicCollision", Shiny.gameObject);
+		Assert.True(box.rigidbody.velocity.x > 0.0f);
+	}
+
+	[Fact]
 	public void TheSpeedUpNeedsTheSecondTapQuicklyAndWaitsForItsCooldown()
 	{
 		StartLevel("JapaneseGarden-2");
