@@ -366,7 +366,7 @@ public class Pup : MonoBehaviour
     /// </summary>
     public void Hit()
     {
-        AudioClip objAudio = m_SoundSource.GetSoundFromList("Die");
+        AudioClip objAudio = m_SoundSource != null ? m_SoundSource.GetSoundFromList("Die") : null;
         PoolableSound objSound = (PoolableSound)PoolManager.Instance.InstantiateObject(Resources.Load("Speaker"),
                                                                this.transform.position,
                                                                Quaternion.identity, true);

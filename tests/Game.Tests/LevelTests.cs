@@ -144,6 +144,18 @@ public class LevelTests : GameTest
 	}
 
 	[Fact]
+	public void APupWithoutASoundSourceIsStillLostWhenHit()
+	{
+		StartLevel("JapaneseGarden-8");
+		GameObject pup = (GameObject)Object.Instantiate(GameObject.Find("Pup1"));
+		Object.DestroyImmediate(pup.GetComponent<SoundSource>());
+		Run("wait 0.1");
+		pup.GetComponent<Pup>().Hit();
+		Assert.False(pup.activeSelf);
+		Assert.Equal(1, World.Instance.GetLostPups());
+	}
+
+	[Fact]
 	public void PauseStopsTimeShowsTheCountsAndItsButtonsWork()
 	{
 		StartLevel("JapaneseGarden-1");
