@@ -21,7 +21,7 @@ public class CinematicEventHandler : MonoBehaviour {
 				if( goChildren != null ) {
 					// Children start hidden and are shown by name from animation events.
 					goChildren.SetActiveRecursively(false);
-					m_Children.Add(goChildren.name, goChildren);
+					m_Children[goChildren.name] = goChildren;
 				}
 			}
 		}

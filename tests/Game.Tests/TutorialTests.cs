@@ -171,6 +171,17 @@ public class TutorialTests : GameTest
 	}
 
 	[Fact]
+	public void ASequenceWithTwoChildrenOfOneNameStillDrivesItsCharacter()
+	{
+		StartLevel();
+		GameObject sequence = (GameObject)Object.Instantiate(GameObject.Find("CinematicSequence0"));
+		new GameObject("Sparkles").transform.parent = sequence.transform;
+		Run("wait 0.1");
+		sequence.GetComponent<CinematicEventHandler>().PlayCharacterAnimReplace("0|happy");
+		Assert.True(GameObject.Find("CinematicPup").animation.IsPlaying("happy"));
+	}
+
+	[Fact]
 	public void TheLastSequenceEndsTheCinematicAndInputGoesBackToThePlayer()
 	{
 		StartLevel();
