@@ -34,9 +34,7 @@ public class PlantPort : MonoBehaviour
 	{
 		m_Animation = GetComponent<Animation>();
 		m_BoneTop = transform.FindChild(BONE_TOP);
-		// m_BoneTop.name is read while building the message, so a missing bone throws here whether
-		// or not the assert fires.
-		DebugTools.Assert(m_BoneTop != null, "ERROR: PlantPornt bone not found: " + m_BoneTop.name);
+		DebugTools.Assert(m_BoneTop != null, "ERROR: PlantPornt bone not found: " + BONE_TOP);
 		
 		// PLAYER
 		m_PlayerScript = World.Instance.GetPlayerScript();
@@ -237,10 +235,11 @@ public class PlantPort : MonoBehaviour
 					m_fPlayerLaunchDelayTimer += Time.deltaTime;
 					
 					// The level-start animation is started on the frame the timer crosses the
-					// delay. m_SoundSource is not null-checked here.
+					// delay.
 					if(m_fPlayerLaunchDelayTimer >= PLAYER_LAUNCH_DELAY_TIME)
 					{
-						m_SoundSource.PlaySoundFromList("Underground", 22050);
+						if(m_SoundSource != null)
+							m_SoundSource.PlaySoundFromList("Underground", 22050);
 						
 						m_Animation.Play("levelstart");
 						m_Animation.CrossFadeQueued("disappear");
