@@ -421,8 +421,11 @@ public class GlobalManager : MonoBehaviour
 								changesCount++;
 								
 								tempMaterialList.Add(originalMaterial);
-								break;
 							}
+						}
+						else
+						{
+							tempMaterialList.Add(renderers[i].sharedMaterials[j]);
 						}
 					}
 				}

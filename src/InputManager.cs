@@ -42,6 +42,7 @@ public class InputManager : MonoBehaviour
 	
 	int m_iNumTouches = 0;
 	int m_iNumButtonsPressed = 0;
+	int m_iLastNumTouches = 0;
 	
 	/// <summary>
 	/// True only while SendEvent is walking m_vListeners; register and unregister check it so the
@@ -234,15 +235,16 @@ public class InputManager : MonoBehaviour
 		
 		if( Debug.isDebugBuild )
 		{
-			// Debug builds only: each frame with exactly two touches flips god mode, so a held
-			// two-finger touch toggles it every frame.
-			if( m_iNumTouches == 2 )
+			// Debug builds only: the frame that two touches begin flips god mode, once while
+			// they are held.
+			if( m_iNumTouches == 2 && m_iLastNumTouches != 2 )
 			{
 				if( World.isLoaded )
 				{
 					World.Instance.SetGodMode( !World.Instance.IsGodMode() );
 				}
 			}
+			m_iLastNumTouches = m_iNumTouches;
 		}
     }
     

@@ -124,7 +124,7 @@ public class Item : MonoBehaviour
                 // around the start position.
                 this.transform.position = m_vStartPos + new Vector3(0.0f, 0.0f, Mathf.Sin(m_fSwing));
                 m_fSwing += Time.deltaTime;
-                m_fSwing %= 360.0f;
+                m_fSwing %= 2.0f * Mathf.PI;
             }
 
             // Check distance

@@ -55,7 +55,7 @@ public class MovementHelper : MonoBehaviour
 					       m_Animation.IsPlaying("idle_botlefttired") ||
 					       m_Animation.IsPlaying("idle_leftstunned") || 
 					       m_Animation.IsPlaying("idle_topleftstunned") || 
-					       m_Animation.IsPlaying("idle_botlefttstunned") ||
+					       m_Animation.IsPlaying("idle_botleftstunned") ||
 					       m_Animation.IsPlaying("idle_leftstunnedstained") ||
 					       m_Animation.IsPlaying("fast_left") ||
 					       m_Animation.IsPlaying("fast_topleft") ||

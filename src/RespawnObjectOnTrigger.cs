@@ -40,8 +40,7 @@ public class RespawnObjectOnTrigger : MonoBehaviour {
 				{
 					//need two particle systems coming from two sides
 					GameObject goParticle1 =  (GameObject)Instantiate(Resources.Load("RespawnParticle"), transform.position, Quaternion.identity);
-					// The second effect is placed 5 units above where the object is in Start, not
-					// where it is later captured in Update.
+					// The second effect is moved 5 units above the respawn point when it plays.
 					GameObject goParticle2 =  (GameObject)Instantiate(Resources.Load("RespawnParticle"), m_RespawnObject[i].transform.position + new Vector3(0, 5, 0), Quaternion.identity);
 
 					ParticleSystem particle1 = null;
@@ -105,6 +104,7 @@ public class RespawnObjectOnTrigger : MonoBehaviour {
 
 			//set the particle position to the object position
 			m_RespawnParticleList[particleIndex].transform.position = obj.transform.position;
+			m_RespawnParticleList[particleIndex + 1].transform.position = m_vObjectPosition[objectIndex] + new Vector3(0, 5, 0);
 
 			//play it
 			m_RespawnParticleList[particleIndex].Play();

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Starts every clip of the Animation at a random point so copies of the same object do not move in
-/// step.
+/// step, or at the designer's fixed normalized time when random is off.
 /// </summary>
 [AddComponentMenu("Scripts/Miscellany/Set Animation Time")]
 public class SetAnimationTime : MonoBehaviour
@@ -23,7 +23,7 @@ public class SetAnimationTime : MonoBehaviour
             foreach (AnimationState State in Anim)
             {
                 // normalizedTime 0 to 1 spans one full play of each clip.
-                Anim[State.name].normalizedTime = Random.Range(0.0f, 1.0f);
+                Anim[State.name].normalizedTime = m_Random ? Random.Range(0.0f, 1.0f) : m_NonRandomTime;
             }
         }
     }

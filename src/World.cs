@@ -408,7 +408,7 @@ public class World : MonoBehaviour, IInputEventListener {
                 AudioClip clip = m_LevelSettings.GetRandomTrack();
                 if (clip != null)
                 {
-                    GlobalManager.Instance.PlayMusic(m_LevelSettings.GetRandomTrack());
+                    GlobalManager.Instance.PlayMusic(clip);
                 }
                 else
                 {
@@ -1080,9 +1080,8 @@ public class World : MonoBehaviour, IInputEventListener {
 	
 	// Time played in the level
 	public int GetPlayTimeSeconds(){
-		// Convert.ToInt32 rounds to the nearest even integer, so 59.6 seconds shows as "60" rather
-		// than wrapping to the next minute.
-		return System.Convert.ToInt32( m_fPlayTime % 60);
+		// Seconds are floored as minutes are, so 59.6 seconds shows as "59".
+		return System.Convert.ToInt32( Mathf.Floor(m_fPlayTime % 60));
 	}
 	
 	public int GetPlayTimeMinutes(){
