@@ -103,8 +103,8 @@ public class PlantPort : MonoBehaviour
 					if(m_fAbsorbDelay <= 0.0f)
 					{
 						// The target count starts at the rescued list's length, then adds every
-						// shiny pup that is rescued or about to be. This can count the same pup
-						// twice.
+						// live shiny pup about to be rescued; Rescued takes a pup off the live
+						// list, so none is counted twice.
 						int shinyRescued = pups.Length;
 						int shinyAbsorbed = 0;
 						
