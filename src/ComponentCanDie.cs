@@ -25,6 +25,7 @@ public class ComponentCanDie : MonoBehaviour {
 	void Start () {
 		m_ComponentCore = GetComponent<ComponentCore>();
 		m_MovableObjects = World.Instance.GetMovableObjects();
+		m_fOnTimeTimer = m_OnTime;
 	}
 	
 	// Update is called once per frame
@@ -34,7 +35,7 @@ public class ComponentCanDie : MonoBehaviour {
 		//check live time
 		if (m_ComponentCore.Dying) return;
 		
-		// A non-positive m_OnTime disables timed death; OnReset loads the timer from m_OnTime.
+		// A non-positive m_OnTime disables timed death; Start and OnReset load the timer from m_OnTime.
 		if (m_OnTime>0)
 		{
 			m_fOnTimeTimer -= Time.deltaTime;

@@ -95,8 +95,8 @@ public class ComponentCore : MonoBehaviour
                         m_fRespawnTime = m_RespawnDelay;
                         //Respawn
                         transform.position = m_vRespawnPosition;
-                        //Resetting enemy.
-                        OnReset();
+                        //Resetting enemy (every component's OnReset, this one's included).
+                        SendMessage( "OnReset", SendMessageOptions.DontRequireReceiver );
                     }
                 }
                 else

@@ -16,10 +16,6 @@ public class ComponentFollowTargetOnEvents : MonoBehaviour
     public bool             m_OnLevelCollision;
     public bool             m_OnDynamicCollision;
     public GameObject       m_FollowObject = null;              //If not null - enemy will follow on this object.
-    /// <summary>
-    /// Checked before m_FollowObject, so the player is chased even when a follow object is
-    /// assigned.
-    /// </summary>
     public bool             m_FollowPlayer = true;              //If follow object isn't assigned - enemy will follow on player forcibly.
     public bool             m_UseZone = false;                  //If true - enemy can follow on target only in zone.
     /// <summary>
@@ -122,7 +118,7 @@ public class ComponentFollowTargetOnEvents : MonoBehaviour
                 //Check is zone condition.
             if ( m_UseZone && m_Zone != null )
             {
-                if ( m_FollowPlayer )
+                if ( m_FollowPlayer && m_FollowObject == null )
                     m_bCheckZone = m_Zone.GetBounds().Contains( World.Instance.GetPlayerScript().GhostPosition );
                 else if ( m_FollowObject != null )
                     m_bCheckZone = m_Zone.GetBounds().Contains( m_FollowObject.transform.position );
@@ -134,7 +130,7 @@ public class ComponentFollowTargetOnEvents : MonoBehaviour
                 //Setuping destination
                 m_NavMeshAgent.speed = m_fDeafultSpeed * m_SpeedMultiplier;
 
-                if ( m_FollowPlayer )
+                if ( m_FollowPlayer && m_FollowObject == null )
                     SetDestination( World.Instance.GetPlayerScript().GhostPosition );
                 else if ( m_FollowObject != null )
                     SetDestination( m_FollowObject.transform.position );

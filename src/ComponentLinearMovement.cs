@@ -59,7 +59,7 @@ public class ComponentLinearMovement : MonoBehaviour
 
 		if(m_YLocked)
 		{
-			frameMovement.y = m_InitialY;
+			frameMovement.y = 0f;
 		}
 
 		Vector3 targetPos = transform.position + frameMovement;

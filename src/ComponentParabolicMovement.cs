@@ -92,10 +92,18 @@ public class ComponentParabolicMovement : MonoBehaviour
     }
 
     //----------------------------------------------------------------------------
+    void OnReset()
+    {
+        // A pooled object is reset once placed, so the arc is taken again from its new launch
+        // position and direction.
+        Start();
+    }
+
+    //----------------------------------------------------------------------------
     void OnDisable()
     {
         // Clearing t and the rotation makes a re-enabled object replay the arc from the position
-        // recorded in Start.
+        // recorded at its launch.
         m_fT = 0f;
 
         transform.rotation = m_qInitialRot;

@@ -42,6 +42,7 @@ public class ComponentRotate : MonoBehaviour
 
 		m_InitialRotation = transform.rotation;
 		m_InitialLocalRotation = transform.localRotation;
+		m_DelayTimer = m_RotationDelay;
 	}
 
 	//----------------------------------------------------------------------------
@@ -85,8 +86,8 @@ public class ComponentRotate : MonoBehaviour
 	//----------------------------------------------------------------------------
 	void OnReset()
 	{
-		// Restores the pose captured in Start and clears the timer.
-		m_DelayTimer = 0f;
+		// Restores the pose captured in Start and reloads the timer.
+		m_DelayTimer = m_RotationDelay;
 		transform.rotation = m_InitialRotation;
 		transform.localRotation = m_InitialLocalRotation;
 	}

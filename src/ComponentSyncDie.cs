@@ -23,11 +23,14 @@ public class ComponentSyncDie : MonoBehaviour
 
 	private bool m_bHitBody = false;
 
+	private float m_fDieDelayTimer;
+
     //----------------------------------------------------------------------------
     void Start()
     {
 		m_ComponentCore = GetComponent<ComponentCore>();
 		m_ComponentSyncMovement = GetComponent<ComponentSyncMovement>();
+		m_fDieDelayTimer = m_DieDelay;
 
 		if(m_ComponentSyncMovement.m_PreviousGO != null)
 		{
@@ -47,9 +50,12 @@ public class ComponentSyncDie : MonoBehaviour
 		{
 			// Death spreads one link per delay in both directions. The notified neighbour also
 			// flags the link that notified it.
-			m_DieDelay -= Time.deltaTime;
-			if(m_DieDelay <= 0)
+			m_fDieDelayTimer -= Time.deltaTime;
+			if(m_fDieDelayTimer <= 0)
 			{
+				// Passed on once: the flag is cleared and the delay reloaded.
+				m_bHitBody = false;
+				m_fDieDelayTimer = m_DieDelay;
 				SendNotification();
 				
 				// DontRequireReceiver lets the death go through even when no component handles

@@ -64,7 +64,7 @@ public class DynamicCollider : MonoBehaviour
 
                 // Transform
                 m_DynamicColliderGO.transform.position = this.transform.position;
-                m_DynamicColliderGO.transform.localRotation = this.transform.localRotation;
+                m_DynamicColliderGO.transform.rotation = this.transform.rotation;
                 m_DynamicColliderGO.transform.localScale = this.transform.localScale;
                 // Parenting after copying world position, rotation and scale means the child
                 // starts on top of the owner and then moves with it.

@@ -90,6 +90,111 @@ public class LevelPartsTests : GameTest
 		Assert.False(Logged("Error:"));
 	}
 
+	/// <summary>Counts the OnDie messages its object gets.</summary>
+	class DeathCount : MonoBehaviour
+	{
+		public int m_Count;
+		void OnDie() { m_Count++; }
+	}
+
+	[Fact]
+	public void ATimedDeathWaitsItsTimeFirstAndAgainAfterARespawn()
+	{
+		StartLevel("World02-06");
+		GameObject mayfly = new GameObject("Mayfly");
+		mayfly.transform.position = new Vector3(20, 0, -35);
+		ComponentCore core = mayfly.AddComponent<ComponentCore>();
+		core.m_RespawnOnDie = true;
+		core.m_RespawnDelay = 0.5f;
+		mayfly.AddComponent<ComponentCanDie>().m_OnTime = 1.0f;
+		m_Player.Wait(0.5f);
+		Assert.False(core.Dying);
+		WaitFor(() => core.Dying, 1.0f);
+		WaitFor(() => !core.Dying, 1.0f);
+		m_Player.Wait(0.5f);
+		Assert.False(core.Dying);
+		WaitFor(() => core.Dying, 1.0f);
+	}
+
+	[Fact]
+	public void AnEnemyGivenAnObjectToFollowChasesItNotThePlayer()
+	{
+		StartLevel("World02-06");
+		GameObject drone = GameObject.Find("Drone");
+		GameObject bait = new GameObject("Bait");
+		bait.transform.position = drone.transform.position + new Vector3(0, 0, 30);
+		drone.GetComponent<ComponentFollowTargetOnEvents>().m_FollowObject = bait;
+		drone.SendMessage("OnHitPlayer");
+		Run("wait 3");
+		Assert.True(drone.transform.position.z > bait.transform.position.z - 20.0f);
+	}
+
+	[Fact]
+	public void AStillHeightLockedMoverIdlesAndADelayedRotationTurnsInSteps()
+	{
+		StartLevel("World02-06");
+		GameObject post = new GameObject("Post");
+		post.transform.position = new Vector3(20, 5, -35);
+		post.AddComponent<ComponentCore>();
+		Animation animation = post.AddComponent<Animation>();
+		animation.clips = new[] { new AnimationClip { name = "idle" }, new AnimationClip { name = "walk" } };
+		ComponentLinearMovement mover = post.AddComponent<ComponentLinearMovement>();
+		mover.m_Speed = 0.0f;
+		mover.m_IdleAnimation = "idle";
+		mover.m_MovingAnimation = "walk";
+		ComponentRotate rotate = post.AddComponent<ComponentRotate>();
+		rotate.m_Y = true;
+		rotate.m_RotationSpeed = 30.0f;
+		rotate.m_RotationDelay = 0.5f;
+		m_Player.Wait(0.4f);
+		Assert.True(animation.IsPlaying("idle"));
+		Assert.Equal(Quaternion.identity, post.transform.rotation);
+		m_Player.Wait(0.2f);
+		Assert.True(Quaternion.Angle(Quaternion.identity, post.transform.rotation) > 0.5f);
+		Assert.Equal(new Vector3(20, 5, -35), post.transform.position);
+	}
+
+	[Fact]
+	public void ALinkOfAKilledCentipedeDiesOnce()
+	{
+		StartLevel("World02-06");
+		GameObject tail = GameObject.Find("CentiTail");
+		DeathCount deaths = tail.AddComponent<DeathCount>();
+		GameObject.Find("CentiBody").SendMessage("OnHit");
+		WaitFor(() => !tail.activeSelf, 1.0f);
+		Assert.Equal(1, deaths.m_Count);
+	}
+
+	[Fact]
+	public void ADynamicColliderUnderATurnedParentTakesItsOwnersTurn()
+	{
+		GameObject parent = new GameObject("Turned");
+		parent.transform.rotation = Quaternion.Euler(0, 90, 0);
+		GameObject owner = new GameObject("Owner");
+		owner.transform.parent = parent.transform;
+		owner.transform.localRotation = Quaternion.Euler(0, 30, 0);
+		owner.AddComponent<DynamicCollider>().Create(EDynamicColliderType.BOX);
+		Transform box = owner.transform.FindChild("Owner_DynamicCollider");
+		Assert.True(Quaternion.Angle(owner.transform.rotation, box.rotation) < 0.1f);
+	}
+
+	[Fact]
+	public void APooledProjectileFliesItsArcFromWhereItIsLaunchedAgain()
+	{
+		StartLevel("World02-06");
+		UnityEngine.Object spore = Resources.Load("Bosses/Spore");
+		GameObject first = ((PoolableObject)PoolManager.Instance.InstantiateObject(spore, new Vector3(40, 0, -30), Quaternion.identity, true)).gameObject;
+		m_Player.Frames(3);
+		first.SendMessage("OnDie");
+		WaitFor(() => !first.activeSelf, 1.0f);
+		Vector3 from = new Vector3(100, 0, -30);
+		GameObject again = ((PoolableObject)PoolManager.Instance.InstantiateObject(spore, from, Quaternion.Euler(0, 90, 0), true)).gameObject;
+		Assert.Same(first, again);
+		m_Player.Frames(3);
+		Assert.InRange(again.transform.position.x, from.x + 0.5f, from.x + 3.0f);
+		Assert.InRange(again.transform.position.z, from.z - 0.5f, from.z + 0.5f);
+	}
+
 	[Fact]
 	public void TriggersActWhenThePlayerOrTheirObjectEntersAndLeaves()
 	{
