@@ -35,8 +35,8 @@ public class CentipedeBoss : MonoBehaviour {
 	bool 					m_bHead;
 	bool 					m_bHitBody;
 	/// <summary>
-	/// Static, so it is shared by every segment and survives across instances; it is the count of
-	/// landed body hits used for heart drops and IsLastBody.
+	/// Static, so it is shared by every segment; it is the count of landed body hits used for heart
+	/// drops and IsLastBody, set back to 0 by each segment's Start so every fight counts anew.
 	/// </summary>
 	static int 				ms_iHitCount = 0;
 
@@ -137,6 +137,7 @@ public class CentipedeBoss : MonoBehaviour {
 		
 		if (m_HeartItem != null)
 			m_HeartItem.ResetItem();
+		ms_iHitCount = 0;
 		
 		m_BoxCollider = transform.GetComponent<BoxCollider>();
 		
@@ -215,8 +216,7 @@ public class CentipedeBoss : MonoBehaviour {
 				}
 			}
 			
-			// A heart drops only at exactly the 5th and 10th body hit; ms_iHitCount is never reset
-			// here, so these drops happen once per session.
+			// A heart drops only at exactly the 5th and 10th body hit of a fight.
 			if(ms_iHitCount == 5 || ms_iHitCount == 10) 
 			{
 				if(m_HeartItem != null) 

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
@@ -56,8 +55,6 @@ public class BossTests : GameTest
 	[Fact]
 	public void TheCentipedeComesApartPieceByPieceAndItsEndEnablesWhatFollows()
 	{
-		// The count of body hits is static: a new run of the game starts it at 0.
-		typeof(CentipedeBoss).GetField("ms_iHitCount", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 0);
 		StartLevel("JapaneseGarden-FinalBoss");
 		Transform[] pieces = new[] { "Head", "Body1", "Body2", "Body3", "Body4", "Body5", "Tail" }.Select(n => Get("Centipede/" + n).transform).ToArray();
 		GameObject head = pieces[0].gameObject;
@@ -114,6 +111,29 @@ public class BossTests : GameTest
 		Get("Centipede/Body4").SendMessage("OnHit", Get("Stone1"));
 		m_Player.Frames(2);
 		Assert.True(Get("Centipede/Body4").activeSelf);
+	}
+
+	[Fact]
+	public void AReplayedCentipedeFightCountsItsBodyHitsAnew()
+	{
+		StartLevel("JapaneseGarden-FinalBoss");
+		Get("Centipede/Head").SendMessage("OnHit", Get("Stone1"));
+		m_Player.Wait(0.5f);
+		Get("Centipede/Body3").SendMessage("OnHit", Get("Stone1"));
+		m_Player.Frames(2);
+
+		GlobalManager.Instance.LoadLevel("JapaneseGarden-FinalBoss");
+		Run("wait 7");
+		Item heart = Get("Heart").GetComponent<Item>();
+		Get("Centipede/Head").SendMessage("OnHit", Get("Stone1"));
+		m_Player.Wait(0.5f);
+		// Four body hits of this fight: the heart waits for the fifth.
+		foreach (string body in new[] { "Body1", "Body2", "Body3", "Body4" })
+		{
+			Get("Centipede/" + body).SendMessage("OnHit", Get("Stone1"));
+			m_Player.Frames(2);
+		}
+		Assert.False(heart.IsReady());
 	}
 
 	[Fact]
