@@ -174,6 +174,10 @@ public class EnemySlug : MonoBehaviour, IEnemy
 
 	private void OnDrawGizmos ()
 	{
+		// Before Start (in the editor) there are no settings or bones to draw from.
+		if ( m_EnemySettings == null || m_DownCalcsBone == null )
+			return;
+
 		Gizmos.color = Color.white;
 		Gizmos.DrawWireSphere ( m_State == EEnemySlugState.NORMAL ? transform.position : GetUpCalcsBonePosition(), m_EnemySettings.GetViewRadius() );
 
@@ -522,7 +526,7 @@ public class EnemySlug : MonoBehaviour, IEnemy
 
 				// Resets the wait so the next stop waits its full time after an alarm that came
 				// during patrol.
-				if ( m_State == EEnemySlugState.UP_TO_ATTACK )
+				if ( m_bUpOnlyToAttack )
 					m_fWaitTimer = 0;
 			}
 			else if ( m_State == EEnemySlugState.ANGRY_DOWN )
@@ -954,6 +958,7 @@ public class EnemySlug : MonoBehaviour, IEnemy
 			PoolManager.Instance.InstantiateObject(Resources.Load ( "StuntEffectParticles" ), m_UpCalcsBone.position, Quaternion.identity, true);
 
 			m_AttackParticles.Stop ();
+			m_fAngryTimer = 0f;
 
 			// The stun is chosen by posture so that recovery returns to the matching pose: UP when
 			// standing, NORMAL when lying.

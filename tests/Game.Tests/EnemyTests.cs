@@ -65,6 +65,25 @@ public class EnemyTests : GameTest
 	}
 
 	[Fact]
+	public void ASlugAlarmedMidCrawlCrawlsOnAfterItsAttack()
+	{
+		StartLevel("World02-01");
+		EnemySlug slug = GameObject.Find("Slug").GetComponent<EnemySlug>();
+		WaitFor(() => slug.IsStunned(), 3.0f);
+		WaitFor(() => !slug.IsStunned(), 10.0f);
+		// The player waits by its way back while it lies at its left end; as it crawls by, it stands up and attacks.
+		TapWorld(new Vector3(80, 0, -3));
+		WaitFor(() => slug.transform.position.x < 61.0f, 5.0f);
+		TapWorld(new Vector3(71, 0, -22.5f));
+		WaitFor(() => Shiny.Lives == 2, 5.0f);
+		float x = slug.transform.position.x;
+		Assert.InRange(x, 62.0f, 72.0f);
+		TapWorld(new Vector3(20, 0, 10));
+		Run("wait 4");
+		Assert.True(slug.transform.position.x > x + 2.0f);
+	}
+
+	[Fact]
 	public void TheWaspPatrolsShootsWhatItSeesAStoneStunsItAndAThornKillsIt()
 	{
 		StartLevel("World02-02");
