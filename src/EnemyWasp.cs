@@ -202,6 +202,10 @@ public class EnemyWasp : MonoBehaviour, IEnemy
 			case EEnemyWaspState.NORMAL:
 			{
 				CheckShootPups();
+				if(m_State == EEnemyWaspState.SHOOTING_PUP)
+				{
+					break;
+				}
 				
 				if(CheckPlayerInsideZone() && CheckPlayerVisible())
 				{
@@ -309,6 +313,10 @@ public class EnemyWasp : MonoBehaviour, IEnemy
 				else
 				{					
 					CheckShootPups();
+					if(m_State == EEnemyWaspState.SHOOTING_PUP)
+					{
+						break;
+					}
 					
 					if(CheckPlayerInsideZone())
 					{									
@@ -782,6 +790,11 @@ public class EnemyWasp : MonoBehaviour, IEnemy
 	void OnDrawGizmosSelected()
 	{
 		TextGizmo.Instance.DrawText(Camera.mainCamera, transform.position + new Vector3(10.0f, 0.0f, 0.0f), m_State.ToString());
+		// Before Start (in the editor) there are no settings to draw the radii from.
+		if(m_EnemySettings == null)
+		{
+			return;
+		}
 		// View radius
 		Gizmos.DrawWireSphere(GetViewCenter(), m_EnemySettings.GetViewRadius());
 		// Attack radius

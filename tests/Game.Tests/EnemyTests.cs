@@ -105,6 +105,36 @@ public class EnemyTests : GameTest
 	}
 
 	[Fact]
+	public void APatrollingWaspThatSeesAPupAndThePlayerAtOnceShootsThePupFirst()
+	{
+		StartLevel("World02-02");
+		EnemyWasp wasp = GameObject.Find("Wasp").GetComponent<EnemyWasp>();
+		// The player waits behind the wasp at the end of its patrol and a pup lies behind it too: it turns to both.
+		WaitFor(() => wasp.transform.position.x > 85.0f, 8.0f);
+		TapWorld(new Vector3(75, 0, 10));
+		WaitFor(() => wasp.transform.position.x > 94.0f, 3.0f);
+		GameObject.Find("Pup2").transform.position = new Vector3(89, 0, 0);
+		WaitFor(() => World.Instance.GetLostPups() == 2, 4.0f);
+		Assert.True(wasp.animation.IsPlaying("shootpups_left"));
+		WaitFor(() => Shiny.Lives == 2, 5.0f);
+	}
+
+	[Fact]
+	public void AnAttackingWaspWithAPupAndThePlayerInReachShootsThePupFirst()
+	{
+		StartLevel("World02-02");
+		EnemyWasp wasp = GameObject.Find("Wasp").GetComponent<EnemyWasp>();
+		TapWorld(new Vector3(55, 0, 12));
+		WaitFor(() => wasp.animation.IsPlaying("normal_to_aggressiveleft"), 10.0f);
+		// A pup where the player stands comes into its reach together with the player.
+		GameObject.Find("Pup2").transform.position = Shiny.Position;
+		WaitFor(() => World.Instance.GetLostPups() == 2, 4.0f);
+		Assert.True(wasp.animation.IsPlaying("shootpups_left"));
+		Assert.Equal(3, Shiny.Lives);
+		WaitFor(() => Shiny.Lives == 2, 3.0f);
+	}
+
+	[Fact]
 	public void ARockOnLevelCollisionsHidesThePlayerFromTheWasp()
 	{
 		StartLevel("World02-02");
