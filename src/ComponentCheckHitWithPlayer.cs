@@ -63,9 +63,8 @@ public class ComponentCheckHitWithPlayer : MonoBehaviour
             //Calling OnHitEvent (to animate an enemy etc.)
             SendMessage( "OnHitPlayer", SendMessageOptions.DontRequireReceiver );
         }
-
             //Otherwise check with player
-        if ( m_CheckHitWithPlayer && Vector3.Distance( m_EnemySettings.GetPlayerGhostPosition(), m_vCheckCenter ) <= m_EnemySettings.GetAttackRadius() )
+        else if ( m_CheckHitWithPlayer && Vector3.Distance( m_EnemySettings.GetPlayerGhostPosition(), m_vCheckCenter ) <= m_EnemySettings.GetAttackRadius() )
         {
             //Hit player if can kill
             if ( m_EnemySettings.CanKill() )

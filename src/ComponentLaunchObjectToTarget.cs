@@ -101,7 +101,7 @@ public class ComponentLaunchObjectToTarget : MonoBehaviour
                 }
 
 				// anim
-                if (!string.IsNullOrEmpty(m_ShootAnimationName))
+                if (!string.IsNullOrEmpty(m_ShootAnimationName) && m_Animation != null)
 				{
                     // Plays the shoot clip, then queues the default clip so the object returns to
                     // it once the shot ends.
