@@ -111,7 +111,7 @@ public class CentipedeBoss : MonoBehaviour {
 		if (IsHead() == true) 
 		{
 			GameObject targetParticle = (GameObject)Instantiate(Resources.Load("BossTarget"));
-			m_TargetParticlesHead = (ParticleSystem) targetParticle.GetComponent<ParticleSystem>();
+			m_TargetParticlesHead = targetParticle.GetComponent<ParticleSystem>();
 			
 			if (m_TargetParticlesHead != null) 
 			{
@@ -121,7 +121,7 @@ public class CentipedeBoss : MonoBehaviour {
 		}else if (IsAss() == false)
 		{
 			GameObject targetParticle = (GameObject)Instantiate(Resources.Load("GradientParticles"));
-			m_TargetParticlesBody = (ParticleSystem) targetParticle.GetComponent<ParticleSystem>();
+			m_TargetParticlesBody = targetParticle.GetComponent<ParticleSystem>();
 			
 			if (m_TargetParticlesBody != null) 
 			{

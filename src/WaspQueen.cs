@@ -678,7 +678,7 @@ public class WaspQueen : MonoBehaviour
 	private void ChangeEyesMaterial()
 	{
 		// Shifts the eye texture by 0.3 per hit, e.g. 0.6 after two hits.
-		float offset = 0.3f * (float)m_iHits;
+		float offset = 0.3f * m_iHits;
 		m_EyesMaterial.SetTextureOffset("_MainTex", new Vector2(offset, 0.0f));
 	}
 
