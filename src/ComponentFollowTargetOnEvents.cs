@@ -113,18 +113,18 @@ public class ComponentFollowTargetOnEvents : MonoBehaviour
         if ( m_bFollow )
         {
             // Without a zone, or with m_UseZone off, the target is always counted as in range.
-            bool m_bCheckZone = true;
+            bool inZone = true;
 
                 //Check is zone condition.
             if ( m_UseZone && m_Zone != null )
             {
                 if ( m_FollowPlayer && m_FollowObject == null )
-                    m_bCheckZone = m_Zone.GetBounds().Contains( World.Instance.GetPlayerScript().GhostPosition );
+                    inZone = m_Zone.GetBounds().Contains( World.Instance.GetPlayerScript().GhostPosition );
                 else if ( m_FollowObject != null )
-                    m_bCheckZone = m_Zone.GetBounds().Contains( m_FollowObject.transform.position );
+                    inZone = m_Zone.GetBounds().Contains( m_FollowObject.transform.position );
             }
 
-            if ( m_bCheckZone )
+            if ( inZone )
             {
                 m_bFollowing = true;
                 //Setuping destination
