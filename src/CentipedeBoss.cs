@@ -208,11 +208,11 @@ public class CentipedeBoss : MonoBehaviour {
 			{
 				// Every sibling receives OnBodyDestroyed, which makes all segments flicker and
 				// lets the head raise its restore speed.
-				for (int Count = 0; Count < bodyGroup.GetChildCount(); Count++) 
+				for (int i = 0; i < bodyGroup.GetChildCount(); i++) 
 				{
 					// body part flickering, help influencing the speed increase
-					if(bodyGroup.GetChild(Count) != null)
-						bodyGroup.GetChild(Count).SendMessage("OnBodyDestroyed", SendMessageOptions.DontRequireReceiver);
+					if(bodyGroup.GetChild(i) != null)
+						bodyGroup.GetChild(i).SendMessage("OnBodyDestroyed", SendMessageOptions.DontRequireReceiver);
 				}
 			}
 			

@@ -257,9 +257,9 @@ public class ComponentSyncMovement : MonoBehaviour
 	private float NormalizedTimeOfAnimation(int _number)
 	{
 		// Uses the segment index modulo 10, so long chains repeat the same ten offsets.
-		float animationSpeed = (_number % 10) / m_AnimationDelayValue;
+		float normalizedTime = (_number % 10) / m_AnimationDelayValue;
 		
-		return animationSpeed;
+		return normalizedTime;
 	}
 	
 	//-----------------------------------------------------------------------------

@@ -767,11 +767,11 @@ public class EnemyWasp : MonoBehaviour, IEnemy
 		}
 		
 		float animDependentX = m_MovementHelper.IsPlayingAnimationFromMovingState(EMovingState.MOVING_LEFT) ? -1.0f : 1.0f;
-		Vector3 viewCenter = new Vector3(m_EnemySettings.m_AttackDistanteFromPivot.x * animDependentX,
+		Vector3 attackCenter = new Vector3(m_EnemySettings.m_AttackDistanteFromPivot.x * animDependentX,
 						m_EnemySettings.m_AttackDistanteFromPivot.y,
 						m_EnemySettings.m_AttackDistanteFromPivot.z);
 		
-		return transform.position + viewCenter;
+		return transform.position + attackCenter;
 	}
 	
 	void Stop()
