@@ -92,12 +92,12 @@ public class ComponentLaunchObjectToTarget : MonoBehaviour
 			}
 			else
 			{
-                PoolableObject obj = (PoolableObject)PoolManager.Instance.InstantiateObject(m_ObjectToLaunch, m_LaunchPosition.transform.position, Quaternion.identity, true);
+                PoolableObject launchedObject = (PoolableObject)PoolManager.Instance.InstantiateObject(m_ObjectToLaunch, m_LaunchPosition.transform.position, Quaternion.identity, true);
 
-                if (obj != null)
+                if (launchedObject != null)
                 {
                     // rotate toward player
-                    obj.GetGameObject().transform.LookAt(m_EnemySettings.GetPlayerGhostPosition());
+                    launchedObject.GetGameObject().transform.LookAt(m_EnemySettings.GetPlayerGhostPosition());
                 }
 
 				// anim

@@ -147,40 +147,40 @@ public class SporePlantBoss : MonoBehaviour
 			m_GradientParticles = particle.GetComponent<ParticleSystem>(); // Get gradient particles
 		}
 		
-		GameObject temp1 = (GameObject)Instantiate(Resources.Load("SmokeBossParticle")); // Instantiate smoke particle object
-		m_SmokeBossParticle1 = temp1.GetComponent<ParticleSystem>(); // Get Reference from it in the script
+		GameObject smokeGO1 = (GameObject)Instantiate(Resources.Load("SmokeBossParticle")); // Instantiate smoke particle object
+		m_SmokeBossParticle1 = smokeGO1.GetComponent<ParticleSystem>(); // Get Reference from it in the script
 		if(m_SmokeBossParticle1 != null)
 		{
 			m_SmokeBossParticle1.transform.localPosition = m_SmokeBone1.position; // Set the smoke in the bone position
 			m_SmokeBossParticle1.transform.parent = transform;
 		}
 
-		GameObject temp2 = (GameObject)Instantiate(Resources.Load("SmokeBossParticle")); // Instantiate smoke particle object
-		m_SmokeBossParticle2 = temp2.GetComponent<ParticleSystem>(); // Get Reference from it in the script
+		GameObject smokeGO2 = (GameObject)Instantiate(Resources.Load("SmokeBossParticle")); // Instantiate smoke particle object
+		m_SmokeBossParticle2 = smokeGO2.GetComponent<ParticleSystem>(); // Get Reference from it in the script
 		if(m_SmokeBossParticle2 != null)
 		{
 			m_SmokeBossParticle2.transform.localPosition = m_SmokeBone2.position; // Set the smoke in the bone position
 			m_SmokeBossParticle2.transform.parent = transform;
 		}
 
-		GameObject temp3 = (GameObject)Instantiate(Resources.Load("SmokeBossParticle")); // Instantiate smoke particle object
-		m_SmokeBossParticle3 = temp3.GetComponent<ParticleSystem>(); // Get Reference from it in the script
+		GameObject smokeGO3 = (GameObject)Instantiate(Resources.Load("SmokeBossParticle")); // Instantiate smoke particle object
+		m_SmokeBossParticle3 = smokeGO3.GetComponent<ParticleSystem>(); // Get Reference from it in the script
 		if(m_SmokeBossParticle3 != null)
 		{
 			m_SmokeBossParticle3.transform.localPosition = m_SmokeBone3.position; // Set the smoke in the bone position
 			m_SmokeBossParticle3.transform.parent = transform;
 		}
 
-		GameObject temp4 = (GameObject)Instantiate(Resources.Load("SmokeBossParticle")); // Instantiate smoke particle object
-		m_SmokeBossParticle4 = temp4.GetComponent<ParticleSystem>(); // Get Reference from it in the script
+		GameObject smokeGO4 = (GameObject)Instantiate(Resources.Load("SmokeBossParticle")); // Instantiate smoke particle object
+		m_SmokeBossParticle4 = smokeGO4.GetComponent<ParticleSystem>(); // Get Reference from it in the script
 		if(m_SmokeBossParticle4 != null)
 		{
 			m_SmokeBossParticle4.transform.localPosition = m_SmokeBone4.position; // Set the smoke in the bone position
 			m_SmokeBossParticle4.transform.parent = transform;
 		}
 
-		GameObject temp5 = (GameObject)Instantiate(Resources.Load("BossTarget")); // Instantiate target particle object
-		m_TargetParticlesMouth = temp5.GetComponent<ParticleSystem>(); // Get Reference from it in the script
+		GameObject targetGO = (GameObject)Instantiate(Resources.Load("BossTarget")); // Instantiate target particle object
+		m_TargetParticlesMouth = targetGO.GetComponent<ParticleSystem>(); // Get Reference from it in the script
 		if(m_TargetParticlesMouth != null)
 		{
 			// The target marker sits 5 units left and 5 up from the boss origin, near the mouth.
