@@ -26,7 +26,7 @@ public class PlayerControl : MonoBehaviour, IInputEventListener
 	private const float HIT_SECURITY_TIME = 2f;
 	private const float STUN_SECURITY_TIME = 3f;
 
-	private const float m_fOneFrameInSeconds = 0.033333335f;
+	private const float ONE_FRAME_IN_SECONDS = 1f / 30f;
 
 	[System.Serializable]
 	public class PlayerNavMeshAgentSettings
