@@ -392,10 +392,10 @@ public class PlayerControl : MonoBehaviour, IInputEventListener
 			m_FacialController.SetHeadBone( m_HeadBoneTransform );
 		}
 		
-		GameObject tmpGO = (GameObject) Instantiate( Resources.Load( "SpeedUpStartParticle" ) );
-		if(tmpGO!=null)
+		GameObject startParticlesGO = (GameObject) Instantiate( Resources.Load( "SpeedUpStartParticle" ) );
+		if(startParticlesGO!=null)
 		{
-			m_SpeedUpStartParticles = tmpGO.GetComponent<ParticleSystem>();
+			m_SpeedUpStartParticles = startParticlesGO.GetComponent<ParticleSystem>();
 			m_SpeedUpStartParticles.Stop();
 			m_SpeedUpStartParticles.Clear();
 		}
@@ -411,26 +411,26 @@ public class PlayerControl : MonoBehaviour, IInputEventListener
 			m_SpeedUpParticlesGO.SetActiveRecursively(false);
 		}
 		
-		GameObject tmpGO2 = (GameObject) Instantiate( Resources.Load( "SpeedUpChargingParticle" ) );
-		if(tmpGO2!=null)
+		GameObject chargingParticlesGO = (GameObject) Instantiate( Resources.Load( "SpeedUpChargingParticle" ) );
+		if(chargingParticlesGO!=null)
 		{
-			m_SpeedUpChargingParticles = tmpGO2.GetComponent<ParticleSystem>();
+			m_SpeedUpChargingParticles = chargingParticlesGO.GetComponent<ParticleSystem>();
 			m_SpeedUpChargingParticles.Stop();
 			m_SpeedUpChargingParticles.Clear();
 		}
 		
-		GameObject tmpGO3 = (GameObject) Instantiate( Resources.Load( "SpeedUpChargedParticle" ) );
-		if(tmpGO3!=null)
+		GameObject chargedParticlesGO = (GameObject) Instantiate( Resources.Load( "SpeedUpChargedParticle" ) );
+		if(chargedParticlesGO!=null)
 		{
-			m_SpeedUpChargedParticles = tmpGO3.GetComponent<ParticleSystem>();
+			m_SpeedUpChargedParticles = chargedParticlesGO.GetComponent<ParticleSystem>();
 			m_SpeedUpChargedParticles.Stop();
 			m_SpeedUpChargedParticles.Clear();
 		}
 		
-		GameObject tmpGO4 = (GameObject) Instantiate( Resources.Load( "CloudThinkingParticle" ) );
-		if(tmpGO4!=null)
+		GameObject cloudParticlesGO = (GameObject) Instantiate( Resources.Load( "CloudThinkingParticle" ) );
+		if(cloudParticlesGO!=null)
 		{
-			m_CloudParticles = tmpGO4.GetComponent<ParticleSystem>();
+			m_CloudParticles = cloudParticlesGO.GetComponent<ParticleSystem>();
 			m_CloudParticles.Stop();
 			m_CloudParticles.Clear();
 		}
