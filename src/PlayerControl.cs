@@ -3323,7 +3323,7 @@ public class PlayerControl : MonoBehaviour, IInputEventListener
 			return;
 		}
 		
-		ThrowableItem throwItem = m_CarryItem.GetThrowable() as ThrowableItem;
+		ThrowableItem throwItem = m_CarryItem.GetThrowable();
 		if(throwItem!=null)
 		{
 			// A thrown item leaves the count for its type and is launched from the ghost position
