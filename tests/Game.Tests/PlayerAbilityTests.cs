@@ -16,8 +16,8 @@ public class PlayerAbilityTests : GameTest
 
 	void DragWorld(Vector3 _from, Vector3 _to)
 	{
-		Vector3 a = Camera.main.WorldToScreenPoint(_from), b = Camera.main.WorldToScreenPoint(_to);
-		m_Player.Drag(a.x, a.y, b.x, b.y);
+		Vector3 screenFrom = Camera.main.WorldToScreenPoint(_from), screenTo = Camera.main.WorldToScreenPoint(_to);
+		m_Player.Drag(screenFrom.x, screenFrom.y, screenTo.x, screenTo.y);
 	}
 
 	/// <summary>Runs frames while the condition holds, at most the given seconds.</summary>
