@@ -58,7 +58,7 @@ public class Pup : MonoBehaviour
         m_RootBoneTransform = transform.FindChild(PUP_ROOT_BONE);
         DebugTools.Assert(m_RootBoneTransform != null, "Pup bone not found: Bone001");
 
-        m_FollowTargetScript = GetComponent<FollowTarget>() as FollowTarget;
+        m_FollowTargetScript = GetComponent<FollowTarget>();
         DebugTools.Assert(m_FollowTargetScript != null, "Pup needs FollowTarget");
         if (m_FollowTargetScript != null)
         {
@@ -68,7 +68,7 @@ public class Pup : MonoBehaviour
             m_DefaultMinDistance = m_FollowTargetScript.m_MinDistanceFromTarget;
             m_DefaultSpeed = m_FollowTargetScript.GetSpeed();
         }
-        m_Player = (GameObject)World.Instance.GetPlayer();
+        m_Player = World.Instance.GetPlayer();
         DebugTools.Assert(m_Player != null, "Pup needs Player");
         if (m_Player != null)
         {
@@ -125,7 +125,7 @@ public class Pup : MonoBehaviour
         {
             if (go != null)
             {
-                InvisibleZone InvisZone = (InvisibleZone)go.GetComponent<InvisibleZone>();
+                InvisibleZone InvisZone = go.GetComponent<InvisibleZone>();
                 if (InvisZone != null)
                     m_vInvisibleZones.Add(InvisZone);
             }
@@ -455,7 +455,7 @@ public class Pup : MonoBehaviour
 
         for (int i = 0; i < m_vInvisibleZones.Count; i++)
         {
-            InvisibleZone IZ = ((InvisibleZone)m_vInvisibleZones[i]);
+            InvisibleZone IZ = m_vInvisibleZones[i];
             if (IZ != null)
             {
                 if (IZ.GetBounds().Contains(this.GhostPosition))
