@@ -208,9 +208,9 @@ public class ThrowableItem : MonoBehaviour
 			m_HitParticle.transform.position = transform.position;
 			m_HitParticle.Play();
 		}
-		PoolableSound go =(PoolableSound)PoolManager.Instance.InstantiateObject(Resources.Load("Speaker"), transform.position, Quaternion.identity, true);
-		if (m_DestroySound != null && go != null)
-			go.SetAudio(m_DestroySound);
+		PoolableSound poolSound =(PoolableSound)PoolManager.Instance.InstantiateObject(Resources.Load("Speaker"), transform.position, Quaternion.identity, true);
+		if (m_DestroySound != null && poolSound != null)
+			poolSound.SetAudio(m_DestroySound);
 
 		m_bThrown = false;
 		
