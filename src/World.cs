@@ -1171,9 +1171,9 @@ public class World : MonoBehaviour, IInputEventListener {
 			}
 
 			// Check taps on info panels
-			RaycastHit raycastHit1 = _touch.GetRayHitFromLayerMask(LayerMask.NameToLayer( "InfoPanel"));
-			if( raycastHit1.collider != null && raycastHit1.collider.gameObject != null ) {
-				InfoPanel infoPanel = raycastHit1.collider.gameObject.GetComponent<InfoPanel>();
+			RaycastHit infoPanelHit = _touch.GetRayHitFromLayerMask(LayerMask.NameToLayer( "InfoPanel"));
+			if( infoPanelHit.collider != null && infoPanelHit.collider.gameObject != null ) {
+				InfoPanel infoPanel = infoPanelHit.collider.gameObject.GetComponent<InfoPanel>();
 				if( infoPanel != null ){
 					infoPanel.ShowInfo();
 					return true;	
