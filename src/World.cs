@@ -139,7 +139,7 @@ public class World : MonoBehaviour, IInputEventListener {
 	/// One slot per tutorial type, indexed by the enum value in CompleteTutorial, so the size must
 	/// cover every tutorial value.
 	/// </summary>
-	private ETutorialState[] m_TutorialsState = new ETutorialState[23];
+	private ETutorialState[] m_TutorialsState = new ETutorialState[(int)ETutorialType.COUNT];
 
 	private int m_iNumberOfTotalCoins;
 
