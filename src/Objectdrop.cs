@@ -78,7 +78,7 @@ public class Objectdrop : MonoBehaviour, ILaunchable
                 // floor without the ray hitting it.
                 Ray ray = new Ray(vPrevPos, (transform.position - vPrevPos).normalized);
                 Debug.DrawRay(ray.origin, ray.direction * 2.5f, Color.cyan);
-                if (Physics.Raycast(ray, out rayHit, 2.5f, (int)m_CollisionMask))
+                if (Physics.Raycast(ray, out rayHit, 2.5f, m_CollisionMask))
                 {
                     bHit = true;
                 }
