@@ -190,7 +190,7 @@ public class SplashScreenTests : GameTest
 		m_Player = new Player(m_DataPath, true);
 		BootToTitle();
 		Run("send SplashScreen OnRestorePurchasesButtonClick", "send SplashScreen OnBuyFullVersionButtonClick");
-		// The full build has only the unlock-all product (gaps 4.C-4): the buy press throws before the store, as Unity logs it.
+		// The full build has only the unlock-all product: the buy press throws before the store, as Unity logs it.
 		Assert.True(Logged("IndexOutOfRangeException"));
 		Assert.False(Logged("GoogleIAB: purchaseProduct"));
 		Assert.True(GlobalManager.Instance.IsFullVersionUnlocked());
