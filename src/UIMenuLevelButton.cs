@@ -115,7 +115,7 @@ public class UIMenuLevelButton : MonoBehaviour {
 						}
 						
 						// Every tenth level is a boss level: don't show the text with the level number on it
-						bool bIsLevelButton = iLevelNumber > 0 && iLevelNumber % 10 == 0;
+						bool bIsBossLevel = iLevelNumber > 0 && iLevelNumber % 10 == 0;
 						
 						// If level data is found, make it unlocked by default
 						if (levelData != null) 
@@ -127,9 +127,9 @@ public class UIMenuLevelButton : MonoBehaviour {
 								// Restores the message captured in Start, undoing any earlier
 								// switch to the unlock-all message.
 								m_uiButtonMessage.functionName = m_strDefaultButtonMessage;
-								m_uiButtonImage.normalSprite 	= (bIsLevelButton) ? "LevelButtonBoss" : "LevelButton";
-								m_uiButtonImage.hoverSprite  	= (bIsLevelButton) ? "LevelButtonBoss" : "LevelButton";
-								m_uiButtonImage.pressedSprite  	= (bIsLevelButton) ? "LevelButtonBossOn" : "LevelButtonOn";
+								m_uiButtonImage.normalSprite 	= (bIsBossLevel) ? "LevelButtonBoss" : "LevelButton";
+								m_uiButtonImage.hoverSprite  	= (bIsBossLevel) ? "LevelButtonBoss" : "LevelButton";
+								m_uiButtonImage.pressedSprite  	= (bIsBossLevel) ? "LevelButtonBossOn" : "LevelButtonOn";
 								m_uiSpriteBackground.spriteName = m_uiButtonImage.normalSprite;
 								
 								m_uiSpriteStars[0].spriteName 	= (levelData.CoinsStar) ? "StarOn" : "StarOff";
@@ -139,7 +139,7 @@ public class UIMenuLevelButton : MonoBehaviour {
 								m_uiSpriteStars[1].enabled		= true;
 								m_uiSpriteStars[2].enabled		= true;
 								
-								m_uiLabel.enabled 				= (bIsLevelButton) ? false : true;
+								m_uiLabel.enabled 				= (bIsBossLevel) ? false : true;
 							}
 							else
 							{
@@ -147,7 +147,7 @@ public class UIMenuLevelButton : MonoBehaviour {
 								// Clicking a locked level sends the unlock-all message in place of
 								// the level's own handler.
 								m_uiButtonMessage.functionName = UNLOCK_ALL_LEVELS_BUTTON_MESSAGE;
-								m_uiSpriteBackground.spriteName = (bIsLevelButton) ? "LevelButtonBossLocked" : "LevelButtonLocked";
+								m_uiSpriteBackground.spriteName = (bIsBossLevel) ? "LevelButtonBossLocked" : "LevelButtonLocked";
 								m_uiSpriteStars[0].enabled		= false;
 								m_uiSpriteStars[1].enabled		= false;
 								m_uiSpriteStars[2].enabled		= false;
