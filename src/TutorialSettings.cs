@@ -47,8 +47,8 @@ public class TutorialSettings : MonoBehaviour
 	// Use this for initialization
 	void Start () 
 	{
-        GameObject workManager = GameObject.FindGameObjectWithTag("TutorialManager");
-		m_TutorialManager = (workManager != null) ? workManager.GetComponent<TutorialsManager>() : null;
+        GameObject goTutorialManager = GameObject.FindGameObjectWithTag("TutorialManager");
+		m_TutorialManager = (goTutorialManager != null) ? goTutorialManager.GetComponent<TutorialsManager>() : null;
 		// Both groups start hidden; showing and completing the tutorial turn them on.
 		foreach (GameObject thisGO in m_EnableOnComplete)
 		{
