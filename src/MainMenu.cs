@@ -150,9 +150,9 @@ public class MainMenu : MonoBehaviour , IInputEventListener
       if (m_UIWorld01Button != null)
       {
          string tmpButtonSprite = "World1On";
-         UISprite tmpButtonSpriteTmp = m_UIWorld01Button.GetComponentInChildren<UISprite>();
-         if (tmpButtonSpriteTmp != null)
-            tmpButtonSpriteTmp.spriteName = tmpButtonSprite;
+         UISprite tmpUISprite = m_UIWorld01Button.GetComponentInChildren<UISprite>();
+         if (tmpUISprite != null)
+            tmpUISprite.spriteName = tmpButtonSprite;
          
          m_UIFillWithTextWorld01 = m_UIWorld01Button.GetComponentInChildren<UIFillLabelWithText>();
          if (m_UIFillWithTextWorld01 != null && tmpSaved != null)
@@ -182,9 +182,9 @@ public class MainMenu : MonoBehaviour , IInputEventListener
             tmpButtonSprite = "World2On";
          }
          
-         UISprite tmpButtonSpriteTmp = m_UIWorld02Button.GetComponentInChildren<UISprite>();
-         if (tmpButtonSpriteTmp != null)
-            tmpButtonSpriteTmp.spriteName = tmpButtonSprite;
+         UISprite tmpUISprite = m_UIWorld02Button.GetComponentInChildren<UISprite>();
+         if (tmpUISprite != null)
+            tmpUISprite.spriteName = tmpButtonSprite;
          
          m_UIFillWithTextWorld02 = m_UIWorld02Button.GetComponentInChildren<UIFillLabelWithText>();
          if (m_UIFillWithTextWorld02 != null && tmpSaved != null)
@@ -214,9 +214,9 @@ public class MainMenu : MonoBehaviour , IInputEventListener
             tmpButtonSprite = "World3On";
          }
          
-         UISprite tmpButtonSpriteTmp = m_UIWorld03Button.GetComponentInChildren<UISprite>();
-         if (tmpButtonSpriteTmp != null)
-            tmpButtonSpriteTmp.spriteName = tmpButtonSprite;
+         UISprite tmpUISprite = m_UIWorld03Button.GetComponentInChildren<UISprite>();
+         if (tmpUISprite != null)
+            tmpUISprite.spriteName = tmpButtonSprite;
          
          m_UIFillWithTextWorld03 = m_UIWorld03Button.GetComponentInChildren<UIFillLabelWithText>();
          if (m_UIFillWithTextWorld03 != null && tmpSaved != null)
