@@ -142,12 +142,12 @@ public class CinematicManager : MonoBehaviour,IInputEventListener {
 		InputManager.Instance.RegisterListener( this );
         GameObject[] sequences = World.Instance.GetLeveLSettings().GetCinematicSequences();
         foreach (GameObject sequence in sequences) {
-            Animation temp = sequence.GetComponent<Animation>();
+            Animation sequenceAnimation = sequence.GetComponent<Animation>();
             // Each sequence is stopped and rewound so nothing plays until it is requested.
-            temp.playAutomatically = false;
-            temp.Stop();
-            temp.Rewind();
-            this.m_Sequences.Add(temp);
+            sequenceAnimation.playAutomatically = false;
+            sequenceAnimation.Stop();
+            sequenceAnimation.Rewind();
+            this.m_Sequences.Add(sequenceAnimation);
         }
 	}
 	
