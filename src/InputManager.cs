@@ -316,8 +316,7 @@ public class InputManager : MonoBehaviour
 	
 	public float GetRSVerticalAxis()
 	{
-		float value = MogaInput.GetAxis("RSVertical");
-		return value * (m_bInvertRSYAxis ? -1.0f : 1.0f);
+		return MogaInput.GetAxis("RSVertical") * (m_bInvertRSYAxis ? -1.0f : 1.0f);
 	}
 
 	public float GetDPadHorizontalAxis()
