@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class UILocalize : MonoBehaviour
 {
-	// The value of key (a scene or prefab file sets it as mKey).
+	// The value of key (a scene or prefab file sets it through key).
 	private string mKey = "";
 
 	public string key
