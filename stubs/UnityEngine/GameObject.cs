@@ -147,7 +147,7 @@ namespace UnityEngine
 			if (activeInHierarchy)
 			{
 				foreach (Component c in m_Components.ToArray())
-					if (c is MonoBehaviour && !c.m_Destroyed && Messages.Invoke(c, _methodName, _value, true)) received = true;
+					if (c is MonoBehaviour && !c.m_Destroyed && Messages.Invoke(c, _methodName, _value)) received = true;
 			}
 			if (!received && _options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + _methodName + " has no receiver! (" + name + ")");

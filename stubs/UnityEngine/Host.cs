@@ -107,14 +107,14 @@ namespace UnityEngine
 			if (!_c.m_Awoken)
 			{
 				_c.m_Awoken = true;
-				Messages.Invoke(_c, "Awake", null, false);
+				Messages.Invoke(_c, "Awake", null);
 			}
 			Behaviour b = _c as Behaviour;
 			if (b == null) { if (_c.m_GameObject.activeInHierarchy) _c.OnEngineEnable(); return; }
 			if (!b.m_Enabled || b.m_EnabledCalled || _c.m_Destroyed || !_c.m_GameObject.activeInHierarchy) return;
 			b.m_EnabledCalled = true;
 			_c.OnEngineEnable();
-			Messages.Invoke(_c, "OnEnable", null, false);
+			Messages.Invoke(_c, "OnEnable", null);
 		}
 
 		static void Sleep(Component _c)
@@ -122,7 +122,7 @@ namespace UnityEngine
 			Behaviour b = _c as Behaviour;
 			if (b == null || !b.m_EnabledCalled) return;
 			b.m_EnabledCalled = false;
-			Messages.Invoke(_c, "OnDisable", null, false);
+			Messages.Invoke(_c, "OnDisable", null);
 		}
 
 		internal static void RefreshEnabled(Behaviour _b)
@@ -165,7 +165,7 @@ namespace UnityEngine
 				if (c is Transform) { DestroyNow(c.m_GameObject); return; }
 				if (c.m_GameObject.m_IsAsset) return;
 				Sleep(c);
-				if (c is MonoBehaviour && c.m_Awoken) Messages.Invoke(c, "OnDestroy", null, false);
+				if (c is MonoBehaviour && c.m_Awoken) Messages.Invoke(c, "OnDestroy", null);
 				c.m_Destroyed = true;
 				c.m_GameObject.m_Components.Remove(c);
 				return;
@@ -178,7 +178,7 @@ namespace UnityEngine
 			foreach (Transform child in _go.transform.m_Children.ToArray()) MarkDestroyed(child.gameObject);
 			foreach (Component c in _go.m_Components.ToArray())
 			{
-				if (c is MonoBehaviour && c.m_Awoken && !c.m_Destroyed) Messages.Invoke(c, "OnDestroy", null, false);
+				if (c is MonoBehaviour && c.m_Awoken && !c.m_Destroyed) Messages.Invoke(c, "OnDestroy", null);
 				c.m_Destroyed = true;
 			}
 			_go.m_Destroyed = true;
@@ -248,7 +248,7 @@ namespace UnityEngine
 					if (mb.m_Started || !mb.m_Awoken) continue;
 					mb.m_Started = true;
 					any = true;
-					Messages.Invoke(mb, "Start", null, false);
+					Messages.Invoke(mb, "Start", null);
 				}
 				if (!any) break;
 			}
@@ -267,7 +267,7 @@ namespace UnityEngine
 		static void Broadcast(string _message)
 		{
 			foreach (MonoBehaviour mb in Live())
-				if (mb.m_Started && !mb.m_Destroyed && mb.m_Enabled && mb.m_GameObject.activeInHierarchy) Messages.Invoke(mb, _message, null, false);
+				if (mb.m_Started && !mb.m_Destroyed && mb.m_Enabled && mb.m_GameObject.activeInHierarchy) Messages.Invoke(mb, _message, null);
 		}
 
 		static void RunDestroys()
@@ -310,7 +310,7 @@ namespace UnityEngine
 		internal static bool Has(Component _target, string _name) { return Find(_target.GetType(), _name).Length > 0; }
 
 		/// <summary>Returns whether a receiver was found. A receiver with no parameter takes a message sent with an argument.</summary>
-		internal static bool Invoke(Component _target, string _name, object _value, bool _withArgument)
+		internal static bool Invoke(Component _target, string _name, object _value)
 		{
 			MethodInfo[] methods = Find(_target.GetType(), _name);
 			if (methods.Length == 0) return false;
