@@ -95,46 +95,46 @@ public class Player
 	/// <summary>Runs one command of the input script; returns what `show` prints, else null.</summary>
 	public string Execute(string _line)
 	{
-		string[] a = _line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-		if (a.Length == 0 || a[0].StartsWith("#")) return null;
-		string rest = _line.Trim().Substring(a[0].Length).Trim();
-		switch (a[0])
+		string[] words = _line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0 || words[0].StartsWith("#")) return null;
+		string rest = _line.Trim().Substring(words[0].Length).Trim();
+		switch (words[0])
 		{
-			case "wait": Wait(F(a[1])); break;
+			case "wait": Wait(F(words[1])); break;
 			case "tap":
-				if (a.Length > 4) Tap(F(a[1]), F(a[2]), F(a[3]), F(a[4]));
-				else Tap(F(a[1]), F(a[2]));
+				if (words.Length > 4) Tap(F(words[1]), F(words[2]), F(words[3]), F(words[4]));
+				else Tap(F(words[1]), F(words[2]));
 				break;
-			case "drag": Drag(F(a[1]), F(a[2]), F(a[3]), F(a[4])); break;
+			case "drag": Drag(F(words[1]), F(words[2]), F(words[3]), F(words[4])); break;
 			case "key":
-				KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), a[1], true);
+				KeyCode key = (KeyCode)Enum.Parse(typeof(KeyCode), words[1], true);
 				Input.SetKey(key, true);
 				Frames(1);
 				Input.SetKey(key, false);
 				Frames(1);
 				break;
 			case "gamepad":
-				if (a[1] == "pocket") Input.SetJoystickNames("MOGA Pocket");
-				else if (a[1] == "pro") Input.SetJoystickNames("MOGA Pro");
+				if (words[1] == "pocket") Input.SetJoystickNames("MOGA Pocket");
+				else if (words[1] == "pro") Input.SetJoystickNames("MOGA Pro");
 				else Input.SetJoystickNames();
 				Frames(1);
 				break;
 			case "button":
-				Input.SetButton(a[1], true);
+				Input.SetButton(words[1], true);
 				Frames(1);
-				Input.SetButton(a[1], false);
+				Input.SetButton(words[1], false);
 				Frames(1);
 				break;
-			case "axis": Input.SetAxis(a[1], F(a[2])); break;
+			case "axis": Input.SetAxis(words[1], F(words[2])); break;
 			case "send":
-				if (!m_bDevelopment && a[2] != "OnClick")
+				if (!m_bDevelopment && words[2] != "OnClick")
 				{
-					Debug.LogWarning("send: only OnClick, a tap, without --development; " + a[2] + " not sent");
+					Debug.LogWarning("send: only OnClick, a tap, without --development; " + words[2] + " not sent");
 					break;
 				}
-				GameObject target = GameObject.Find(a[1]);
-				if (target == null) Debug.LogError("send: no object '" + a[1] + "'");
-				else target.SendMessage(a[2], a.Length > 3 ? string.Join(" ", a.Skip(3)) : null, SendMessageOptions.RequireReceiver);
+				GameObject target = GameObject.Find(words[1]);
+				if (target == null) Debug.LogError("send: no object '" + words[1] + "'");
+				else target.SendMessage(words[2], words.Length > 3 ? string.Join(" ", words.Skip(3)) : null, SendMessageOptions.RequireReceiver);
 				Frames(1);
 				break;
 			case "gui":
@@ -150,7 +150,7 @@ public class Player
 				Application.LoadLevel(rest);
 				Frames(1);
 				break;
-			case "show": return Show(a.Length > 1 ? rest : null);
+			case "show": return Show(words.Length > 1 ? rest : null);
 			case "quit": Host.Quit(); break;
 			default: Debug.LogError("unknown command: " + _line); break;
 		}
