@@ -3,7 +3,7 @@ using UnityEngine;
 
 public static class FlurryAndroid
 {
-	public static void onStartSession(string apiKey, bool optionA, bool optionB)
+	public static void onStartSession(string apiKey, bool initializeInMainThread, bool enableTestAds)
 	{
 		Debug.Log("Flurry: onStartSession");
 	}
