@@ -46,7 +46,7 @@ public class MainMenu : MonoBehaviour , IInputEventListener
    private Transform m_BoneWorld_World04;
    private GameObject m_UICurrentGrid;
    /// <summary>
-   /// Not read in the code shown here.
+   /// Not read anywhere in this class.
    /// </summary>
    private Vector2 m_vInitTouch = Vector2.zero;
    private float m_fDefaultUIGridX;
